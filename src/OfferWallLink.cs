@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class OfferWallLink : MonoBehaviour {
+
+
+	[SerializeField]
+	public string appLink;
+	
+	public void GetApp(){
+		string marketPlace = string.Empty;
+		
+		string[] linkParts = appLink.Split('?');
+		if (linkParts.Length > 1)
+		{
+			marketPlace = "market://details?"+linkParts[1];
+		}
+		Debug.Log (marketPlace);
+		if(!string.IsNullOrEmpty(marketPlace))
+		{
+			Application.OpenURL(marketPlace);
+		}
+		else
+		{
+			Application.OpenURL(appLink);
+		}
+		
+		
+		
+	}
+
+}
