@@ -105,6 +105,7 @@ public class ScrollControlScript : MonoBehaviour {
 				currentScreen = (int)((scrollbar.GetComponent<Scrollbar> ().value - 0.1f) / scrollDistance);
 			else
 				currentScreen = (int)(scrollbar.GetComponent<Scrollbar> ().value / scrollDistance + 1.0f);	
+			currentScreen = Mathf.Clamp (currentScreen, 0, (int)numOfScreens - 1);
 			
 			endScrollPos = currentScreen * scrollDistance;
 			startSnapping = true;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SimpleJSON;
 
 namespace AudienceNetwork {
     public delegate void FBNativeAdBridgeCallback();

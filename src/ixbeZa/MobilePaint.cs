@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 namespace ixbeZa {
 
-public enum DrawMode {Default=0,Pattern=1,CustomBrush=2,FloodFill=3,Sticker=4};
 
 public class MobilePaint : MonoBehaviour {
     private const float BASE_WIDTH = 800f;
@@ -88,6 +87,7 @@ public class MobilePaint : MonoBehaviour {
     private Camera cam;
     private RaycastHit hit;
     private bool wentOutside;
+    private bool fingerDown;
     private bool usingClearingImage;
     public Vector2 pixelUV;
     public Vector2 pixelUVOld;
@@ -433,6 +433,7 @@ public class MobilePaint : MonoBehaviour {
             // remember last uv coordinates for every touch point
             if(touch.phase == TouchPhase.Began)
             {
+                fingerDown = true;
                 // only hide when started clicking
 
                 if (hideUIWhilePainting && isUIVisible) HideUI();
@@ -526,8 +527,9 @@ public class MobilePaint : MonoBehaviour {
         }
 
         // OnMouseButtonRelease
-        if (Input.touchCount == 0)
+        if (Input.touchCount == 0 && fingerDown)
         {
+            fingerDown = false;
             if (hideUIWhilePainting && !isUIVisible) ShowUI();
             if (eventSystem.currentSelectedGameObject == null && GameScript.Instance.currentActionCategory == 1 && GameScript.Instance.currentActionType == 0)
             {
