@@ -308,10 +308,10 @@ namespace UnityEngine
             {
                 foreach (Component c in parts) c.gameObject.destroyed = true;
                 Transform parent = go.transform.parent;
-                if (parent != null) parent.children.Remove(go.transform);
+                if (parent != null) parent.children.RemoveAll(t => ReferenceEquals(t, go.transform));
                 allObjects.RemoveAll(g => g.destroyed);
             }
-            else if (obj is Component comp) comp.gameObject.components.Remove(comp);
+            else if (obj is Component comp) comp.gameObject.components.RemoveAll(c => ReferenceEquals(c, comp));
             else obj.destroyed = true;
         }
 

@@ -247,7 +247,7 @@ namespace UnityEngine
         {
             if (parentTransform == newParent) return;
             bool was = gameObject.activeInHierarchy;
-            if (parentTransform != null) parentTransform.children.Remove(this);
+            if (parentTransform != null) parentTransform.children.RemoveAll(t => ReferenceEquals(t, this));
             parentTransform = newParent;
             if (newParent != null) newParent.children.Add(this);
             if (was != gameObject.activeInHierarchy) Host.ActiveChanged(gameObject, !was);
