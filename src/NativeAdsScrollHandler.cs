@@ -12,7 +12,7 @@ public class NativeAdsScrollHandler : MonoBehaviour {
 	{
 		foreach (FacebookNativeAd nativeAd in nativeAds)
 		{
-			if (nativeAd != null && nativeAd.gameObject.activeInHierarchy)
+			if (nativeAd != null && nativeAd.gameObject.activeSelf)
 				nativeAd.LoadAd ();
 		}
 	}

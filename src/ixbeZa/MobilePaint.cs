@@ -749,7 +749,7 @@ public class MobilePaint : MonoBehaviour {
                 }
                 p += 4;
             }
-            p = (texWidth * ((cy == 0) ? 1 : cy + i) + cx + 1) * 4;
+            p = (texWidth * ((cy == 0) ? 1 : cy + i + 1) + cx) * 4;
         }
     }
 
@@ -2235,7 +2235,7 @@ public class MobilePaint : MonoBehaviour {
                 }
                 p += 4;
             }
-            p = (texWidth * ((cy == 0) ? 1 : cy + i) + cx + 1) * 4;
+            p = (texWidth * ((cy == 0) ? 1 : cy + i + 1) + cx) * 4;
         }
     }
 

@@ -2,7 +2,8 @@
  * Stand-in for the app's Android (Java) side that the scripts reach as UnityPlayer.currentActivity:
  * ads, billing, the daily reminder, permissions, analytics and the CMS. There is no device, ad network,
  * store or server here. Each call answers as the Java side does, through UnitySendMessage to the
- * objects named ZenvirixCMS and ZenvirixAndroidInApps, before the frame ends. Billing answers unpaid
+ * objects named ZenvirixCMS and ZenvirixAndroidInApps, at the end of the frame (before the scripts'
+ * WaitForEndOfFrame coroutines resume), as the phone's messages arrive. Billing answers unpaid
  * and owns nothing. Settings (environment variables): GAME_ADS_FILL (1: ads fill, 0: they don't),
  * GAME_NOTIFICATION_CLICKED (1: the app was opened from the reminder), GAME_PERMISSION (GRANTED or
  * DENIED), GAME_SERVER_VALUE (what getValueFromServer returns).
@@ -21,6 +22,7 @@ namespace com.unity3d.player
         public static string serverValue = Setting("GAME_SERVER_VALUE", "1");
 
         public static UnityPlayerActivity currentActivity;
+        static readonly Queue<string[]> messages = new Queue<string[]>();
 
         static string Setting(string name, string fallback)
         {
@@ -32,14 +34,25 @@ namespace com.unity3d.player
         public static void Launch()
         {
             currentActivity = new UnityPlayerActivity();
+            messages.Clear();
             Host.OnFrame += currentActivity.Tick;
+            Host.OnEndOfFrame += Deliver;
         }
 
         public static void UnitySendMessage(string objectName, string methodName, string message)
         {
-            GameObject target = GameObject.Find(objectName);
-            if (target == null) Host.Print("[Java] UnitySendMessage: no object " + objectName);
-            else target.SendMessage(methodName, message);
+            messages.Enqueue(new[] { objectName, methodName, message });
+        }
+
+        static void Deliver()
+        {
+            while (messages.Count > 0)
+            {
+                string[] m = messages.Dequeue();
+                GameObject target = GameObject.Find(m[0]);
+                if (target == null) Host.Print("[Java] UnitySendMessage: no object " + m[0]);
+                else target.SendMessage(m[1], m[2]);
+            }
         }
     }
 

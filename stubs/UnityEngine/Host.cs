@@ -34,6 +34,9 @@ namespace UnityEngine
         /// <summary>Runs at the start of every frame: the device side (the Java stand-ins) hooks in here.</summary>
         public static event Action OnFrame;
 
+        /// <summary>Runs at the end of every frame, before the WaitForEndOfFrame coroutines resume.</summary>
+        public static event Action OnEndOfFrame;
+
         internal class Invocation
         {
             public MonoBehaviour owner;
@@ -69,6 +72,7 @@ namespace UnityEngine
             log.Clear();
             errors.Clear();
             OnFrame = null;
+            OnEndOfFrame = null;
             pendingLevel = null;
             loadedLevelName = "";
             frameCount = 0;
@@ -133,6 +137,7 @@ namespace UnityEngine
                 if (Time.time >= timer.at && timers.Remove(timer)) Run(timer.action);
             foreach (MonoBehaviour mb in Behaviours())
                 if (mb.started && mb.isActiveAndEnabled) Call(mb, "OnGUI", null);
+            OnEndOfFrame?.Invoke();
             RunCoroutines(true);
             ProcessDestroys();
             LoadPending();
