@@ -478,6 +478,9 @@ public static class Scenes
 		wrapper.GetComponent<RectTransform> ().anchorMin = Vector2.zero;
 		wrapper.GetComponent<RectTransform> ().anchorMax = Vector2.one;
 		game.girlHolderOuter = Obj ("GirlHolderOuter", wrapper.transform, false);
+		RectTransform girlRect = game.girlHolderOuter.GetComponent<RectTransform> ();
+		girlRect.anchorMin = girlRect.anchorMax = new Vector2 (0.5f, 1);
+		girlRect.anchoredPosition = new Vector2 (0, -640);
 		ButtonsScript outer = game.girlHolderOuter.AddComponent<ButtonsScript> ();
 		Trigger (game.girlHolderOuter, EventTriggerType.PointerDown, data => outer.ButtonBeforeDrag ());
 		Trigger (game.girlHolderOuter, EventTriggerType.BeginDrag, data => outer.ButtonStartDrag ());
@@ -514,7 +517,8 @@ public static class Scenes
 		paint.useAdditiveColors = false;
 		paint.clearColor = new Color32 (0, 0, 0, 0);
 		paint.paintLayerMask = 1;
-		paint.brushSize = 16;
+		paint.brushSize = 24;
+		paint.connectBrushStokes = false;
 	}
 
 	static ButtonsDragScript DragItem (string name, Transform parent, int type, int model, int color, bool active = true)

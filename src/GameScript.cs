@@ -390,6 +390,7 @@ public class GameScript : MonoBehaviour {
 		types.SetScrollView ("changeScreens", currentActionCategory, 0, 0);
 		types.mainHolder.SetActive (currentActionCategory < 4);
 		finalScreenHolder.SetActive (currentActionCategory == 4);
+		tutorialDrag.SetActive (currentActionCategory == 0 && !PlayerPrefs.HasKey ("TutorialDragWatched"));
 
 		if (currentActionCategory == 1 && !PlayerPrefs.HasKey ("TutorialClickWatched"))
 			StartCoroutine (TutorialClick (0.5f, 0));
@@ -506,8 +507,13 @@ public class GameScript : MonoBehaviour {
 	{
 		Texture2D painted = drawObject.GetComponent<MobilePaint> ().GetCanvasAsTexture ();
 		Texture2D under = drawObject.GetComponent<Renderer> ().material.GetTexture ("_MaskTex") as Texture2D;
-		if (!combine || under == null || under.width != painted.width || under.height != painted.height)
+		if (!combine || under == null)
 			return painted;
+		if (under.width != painted.width || under.height != painted.height)
+		{
+			under = Instantiate (under);
+			TextureScale.Bilinear (under, painted.width, painted.height);
+		}
 
 		Color32[] top = painted.GetPixels32 ();
 		Color32[] bottom = under.GetPixels32 ();

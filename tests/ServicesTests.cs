@@ -26,6 +26,7 @@ public class ServicesTests
         configureBeforeAwake?.Invoke(paint);
         GameScript.Instance.girlDraw.SetActive(true);
         paint.brushSize = 8;
+        paint.connectBrushStokes = true;
         paint.paintColor = Red;
         return paint;
     }
