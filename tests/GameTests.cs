@@ -111,6 +111,10 @@ public class GameTests
         Assert.Equal("GirlSelectorDeselect", Play.Get<Animator>("GirlSelectView/Girl0").currentState);
         Assert.True(Play.Logged("[Sound] girlGreeting1-Voice"));
         Assert.True(LockShown("GirlSelectView/Girl1"));
+        Play.Do("swipe GirlSelectorScrollRect -100", "wait 1", "swipe GirlSelectorScrollRect -100", "wait 1");
+        Assert.Equal(1f, Play.Get<Scrollbar>("GirlSelectorScrollbar").value, 3);
+        Assert.True(Play.Logged("[Sound] girlGreeting2-Voice"));
+        Assert.Empty(Host.errors);
 
         Play.Do("click GirlSelectView/Girl1");
         Assert.Contains("ShowVideoReward(3)", UnityPlayer.currentActivity.calls);

@@ -23,17 +23,9 @@ namespace UnityEngine
 
         protected AndroidJavaObject(Type type) { this.type = type; }
 
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            type = Resolve(className);
-            instance = Activator.CreateInstance(type, Unwrap(args));
-        }
-
         public void Call(string methodName, params object[] args) { Invoke(instance, methodName, args); }
 
         public T Call<T>(string methodName, params object[] args) { return Wrap<T>(Invoke(instance, methodName, args)); }
-
-        public void CallStatic(string methodName, params object[] args) { Invoke(null, methodName, args); }
 
         public T CallStatic<T>(string methodName, params object[] args) { return Wrap<T>(Invoke(null, methodName, args)); }
 

@@ -157,12 +157,6 @@ namespace UnityEngine
             catch (Exception e) { LogException(e); }
         }
 
-        /// <summary>Sends a message to every active script, as the player does for OnApplicationPause and OnApplicationFocus.</summary>
-        public static void Broadcast(string message, object value)
-        {
-            foreach (MonoBehaviour mb in Behaviours()) Call(mb, message, new[] { value });
-        }
-
         internal static GameObject[] SceneObjects() { return allObjects.ToArray(); }
 
         static List<MonoBehaviour> Behaviours()
@@ -357,7 +351,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
-            Coroutine co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            Coroutine co = new Coroutine { owner = owner, methodName = methodName };
             if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");

@@ -40,8 +40,6 @@ namespace UnityEngine
             return pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)];
         }
 
-        public void SetPixel(int x, int y, Color color) { pixels[y * w + x] = color; }
-
         public Color[] GetPixels()
         {
             Color[] result = new Color[pixels.Length];
@@ -159,15 +157,11 @@ namespace UnityEngine
         public Texture GetTexture(string propertyName) { return textures.TryGetValue(propertyName, out Texture t) ? t : null; }
 
         public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
-
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
     }
 
     public class Renderer : Component
     {
         public Material material;
-        public bool enabled = true;
-        public Material sharedMaterial { get { return material; } set { material = value; } }
     }
 
     public class MeshRenderer : Renderer

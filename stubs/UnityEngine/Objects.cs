@@ -42,8 +42,6 @@ namespace UnityEngine
             if ((object)obj != null) Host.destroyQueue.Add(obj);
         }
 
-        public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -82,14 +80,11 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
-        public GameObject(string name, params Type[] componentTypes)
+        public GameObject(string name)
         {
             this.name = name;
             Attach(new RectTransform());
             Host.allObjects.Add(this);
-            foreach (Type t in componentTypes) AddComponent(t);
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
@@ -152,9 +147,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-        public T GetComponentInChildren<T>() { return transform.FindInChildren<T>(); }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
 
         public void SendMessage(string methodName, object value)
         {
@@ -187,12 +179,8 @@ namespace UnityEngine
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() { return transform.FindInChildren<T>(); }
-        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 
         internal Component CloneFor(GameObject target)
         {
@@ -231,17 +219,14 @@ namespace UnityEngine
         Transform parentTransform;
         internal List<Transform> children = new List<Transform>();
         public Vector3 position;
-        public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
+        public Transform parent { get { return parentTransform; } }
 
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 
         public int childCount { get { return children.Count; } }
 
         public Transform GetChild(int index) { return children[index]; }
-
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -270,20 +255,6 @@ namespace UnityEngine
             foreach (Transform child in children)
                 if (child.name == childName && !child.destroyed && (!activeOnly || child.gameObject.activeInHierarchy)) return child;
             return null;
-        }
-
-        public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-
-        internal T FindInChildren<T>()
-        {
-            T own = gameObject.GetComponent<T>();
-            if (own != null) return own;
-            foreach (Transform child in children)
-            {
-                T found = child.FindInChildren<T>();
-                if (found != null) return found;
-            }
-            return default(T);
         }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
@@ -355,22 +326,13 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine, null); }
 
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
-            MethodInfo m = Host.FindMethod(GetType(), methodName);
-            IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+            IEnumerator routine = (IEnumerator)Host.FindMethod(GetType(), methodName).Invoke(this, null);
             return Host.StartCoroutine(this, routine, methodName);
         }
 
         public void StopCoroutine(string methodName) { Host.StopCoroutines(this, c => c.methodName == methodName); }
-
-        public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, c => c.routine == routine); }
-
-        public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(this, c => c == routine); }
-
-        public void StopAllCoroutines() { Host.StopCoroutines(this, c => true); }
 
         public void Invoke(string methodName, float time) { Host.invokes.Add(new Host.Invocation { owner = this, method = methodName, at = Time.time + time }); }
 
@@ -378,9 +340,6 @@ namespace UnityEngine
 
         public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
 
-        public bool IsInvoking(string methodName) { return Host.invokes.Exists(i => i.owner == (object)this && i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -404,7 +363,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;

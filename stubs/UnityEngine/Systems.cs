@@ -20,17 +20,15 @@ namespace UnityEngine
         public static float time;
         public static float fixedDeltaTime = 0.02f;
         public static float realtimeSinceStartup;
-        public static int frameCount;
 
         internal static void Advance(float dt)
         {
             deltaTime = dt;
             time += dt;
             realtimeSinceStartup += dt;
-            frameCount++;
         }
 
-        internal static void Reset() { deltaTime = time = realtimeSinceStartup = 0f; frameCount = 0; }
+        internal static void Reset() { deltaTime = time = realtimeSinceStartup = 0f; }
     }
 
     public static class Screen
@@ -168,7 +166,7 @@ namespace UnityEngine
                         string[] p = line.Split('\t');
                         if (p.Length != 3) continue;
                         string v = p[2].Replace("\\n", "\n").Replace("\\t", "\t").Replace("\\\\", "\\");
-                        values[p[0]] = p[1] == "i" ? int.Parse(v) : p[1] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+                        values[p[0]] = p[1] == "i" ? int.Parse(v) : (object)v;
                     }
                 return values;
             }
@@ -177,21 +175,17 @@ namespace UnityEngine
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value; }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         public static void Save()
         {
             StringBuilder text = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in Values)
             {
-                string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
+                string type = pair.Value is int ? "i" : "s";
                 string v = Convert.ToString(pair.Value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n");
                 text.Append(pair.Key).Append('\t').Append(type).Append('\t').Append(v).Append('\n');
             }
