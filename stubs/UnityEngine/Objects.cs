@@ -35,9 +35,8 @@ namespace UnityEngine
 
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-
-        public static void Destroy(Object obj, float t)
+        /// <summary>Destroys the object at the end of the frame, as Unity does.</summary>
+        public static void Destroy(Object obj)
         {
             if ((object)obj != null) Host.destroyQueue.Add(obj);
         }
