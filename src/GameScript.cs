@@ -147,7 +147,7 @@ public class GameScript : MonoBehaviour {
 
 	void Start ()
 	{
-		GameObject.Find ("GirlSelectorScrollbarScript").GetComponent<ScrollControlScript> ().mainHolder.SetActive (true);
+		ListHolder ("GirlSelectorScrollbarScript").SetActive (true);
 		UnlockLevelItems ();
 		ShowLevel ();
 		SoundManager.Instance.PlaySound (SoundManager.Instance.pickScreenArrival);
@@ -364,7 +364,7 @@ public class GameScript : MonoBehaviour {
 		fadeHolder.SetActive (false);
 
 		// Last, since this coroutine runs on a girl's button, which closes with the selector.
-		GameObject.Find ("GirlSelectorScrollbarScript").GetComponent<ScrollControlScript> ().mainHolder.SetActive (false);
+		ListHolder ("GirlSelectorScrollbarScript").SetActive (false);
 	}
 
 	public void ChangeScreen (int direction)
@@ -384,8 +384,8 @@ public class GameScript : MonoBehaviour {
 		previousActionCategory = currentActionCategory;
 		currentActionCategory += direction;
 
-		GameObject.Find ("ActionModelScrollbarScript").GetComponent<ScrollControlScript> ().mainHolder.SetActive (false);
-		GameObject.Find ("ActionColorScrollbarScript").GetComponent<ScrollControlScript> ().mainHolder.SetActive (false);
+		ListHolder ("ActionModelScrollbarScript").SetActive (false);
+		ListHolder ("ActionColorScrollbarScript").SetActive (false);
 		ScrollControlScript types = GameObject.Find ("ActionTypeScrollbarScript").GetComponent<ScrollControlScript> ();
 		types.SetScrollView ("changeScreens", currentActionCategory, 0, 0);
 		types.mainHolder.SetActive (currentActionCategory < 4);
