@@ -82,11 +82,6 @@ public class GameTests
         return Game.itemLockStatus[category].All(type => type.All(unlocked => unlocked));
     }
 
-    static void Buy(string product)
-    {
-        GameObject.Find("ZenvirixAndroidInApps").SendMessage("InAppBought", product + "#0");
-    }
-
     static void ClickTimes(string path, int times)
     {
         for (int i = 0; i < times; i++)
@@ -169,7 +164,7 @@ public class GameTests
         Assert.True(Game.finalScreenHolder.activeSelf);
 
         Play.Do(Previous, "wait 1");
-        Buy("remove_ads");
+        Play.Buy("remove_ads");
         int interstitials = Play.Count("[Java] ShowInterstitial(2)");
         Play.Do(Previous, "wait 1");
         Assert.Equal(2, Game.currentActionCategory);
@@ -237,7 +232,7 @@ public class GameTests
 
         Play.Do("click ActionTypes1Ads/Lipstick", "click LipstickColors0(Clone)/Lipstick-Color0");
         Assert.Equal("1/5", TextOf("LevelHolder/XPText"));
-        Buy("double_experience");
+        Play.Buy("double_experience");
         Assert.Equal(2, Game.expModifier);
         Play.Do("click LipstickColors0(Clone)/Lipstick-Color1");
         Assert.Equal("3/5", TextOf("LevelHolder/XPText"));
@@ -520,7 +515,7 @@ public class GameTests
         Assert.True(UnityPlayer.currentActivity.notifications.ContainsKey(55443310));
 
         Play.Do("click GirlSelectView/Girl1");
-        Buy("unlock_all_items");
+        Play.Buy("unlock_all_items");
         Play.Restart();
         UnityPlayer.notificationClicked = true;
         ToGirlSelector();
@@ -538,13 +533,13 @@ public class GameTests
         ToSalon(1);
         Play.Do("click ActionTypes1Ads/Hair", "wait 0.1");
         Assert.True(LockShown("HairModels(Clone)/Hair-Model1"));
-        Buy("unlock_hair_salon");
+        Play.Buy("unlock_hair_salon");
         Assert.False(LockShown("HairModels(Clone)/Hair-Model1"));
         Assert.True(Play.Get<ButtonsScript>("HairModels(Clone)/Hair-Model2").itemUnlocked);
         Assert.Equal(new[] { true, false, false }, new[] { AllUnlocked(0), AllUnlocked(1), AllUnlocked(2) });
-        Buy("unlock_wardrobe");
+        Play.Buy("unlock_wardrobe");
         Assert.Equal(new[] { true, true, false }, new[] { AllUnlocked(0), AllUnlocked(1), AllUnlocked(2) });
-        Buy("unlock_accessories");
+        Play.Buy("unlock_accessories");
         Assert.Equal(new[] { true, true, true }, new[] { AllUnlocked(0), AllUnlocked(1), AllUnlocked(2) });
         Assert.Equal(1, PlayerPrefs.GetInt("ItemLock3-1-1"));
         Assert.False(Game.itemLockStatus[3][0][1]);
@@ -552,7 +547,7 @@ public class GameTests
         Play.Do("click ActionTypes1Ads/Eyes", "wait 0.1");
         ButtonsScript special = Play.Get<ButtonsScript>("EyesModels(Clone)/Eyes-Model1");
         Assert.False(special.itemUnlocked);
-        Buy("special_collection");
+        Play.Buy("special_collection");
         Assert.True(special.itemUnlocked);
         Assert.False(special.transform.Find("SpecialLocked").GetComponent<Text>().enabled);
         Assert.True(Game.actionModelsIcons[3].types[0].transform.Find("Necklace-Model1").GetComponent<ButtonsScript>().itemUnlocked);
@@ -562,7 +557,7 @@ public class GameTests
 
         Play.Boot();
         Play.ToMakeover();
-        Buy("unlock_all_items");
+        Play.Buy("unlock_all_items");
         Assert.Equal(new[] { true, true, true }, new[] { AllUnlocked(0), AllUnlocked(1), AllUnlocked(2) });
         Assert.Empty(Host.errors);
     }

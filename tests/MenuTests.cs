@@ -186,7 +186,7 @@ public class MenuTests
     {
         Play.Boot();
         Play.Do("key escape", "click Canvas/PlayButton", "wait 1");
-        GameObject.Find("ZenvirixAndroidInApps").SendMessage("InAppBought", "remove_ads#0");
+        Play.Buy("remove_ads");
         Assert.Empty(Host.errors);
         Play.Restart();
         Assert.False(Play.Find(Promo).activeSelf);

@@ -60,6 +60,12 @@ public static class Play
         Do("key escape", "click Canvas/PlayButton", "wait 1", "click GirlSelectView/Girl0", "wait 1");
     }
 
+    /// <summary>The billing side's answer to a purchase; only test code answers paid ("0").</summary>
+    public static void Buy(string product, string status = "0")
+    {
+        GameObject.Find("ZenvirixAndroidInApps").SendMessage("InAppBought", product + "#" + status);
+    }
+
     public static GameObject Find(string path)
     {
         return GameObject.Find(path) ?? Host.Find(path);

@@ -56,11 +56,6 @@ public class ServicesTests
         return row.Skip(first).Take(last - first + 1).ToArray();
     }
 
-    static void Buy(string product, string status = "0")
-    {
-        GameObject.Find("ZenvirixAndroidInApps").SendMessage("InAppBought", product + "#" + status);
-    }
-
     static bool Bought(string product)
     {
         GameObject item = Host.Find(StoreItems + product);
@@ -278,7 +273,7 @@ public class ServicesTests
         Assert.True(lockedHair.transform.Find("Lock").gameObject.activeSelf);
         bool[][][] locks = GameScript.Instance.itemLockStatus;
 
-        Buy("unlock_hair_salon");
+        Play.Buy("unlock_hair_salon");
         Assert.True(lockedHair.itemUnlocked);
         Assert.False(lockedHair.transform.Find("Lock").gameObject.activeSelf);
         AssertAllUnlocked(locks[0]);
@@ -286,12 +281,12 @@ public class ServicesTests
         Assert.Equal(1, PlayerPrefs.GetInt("ItemLock1-0-2"));
         Assert.True(Bought("unlock_hair_salon"));
 
-        Buy("unlock_wardrobe");
+        Play.Buy("unlock_wardrobe");
         AssertAllUnlocked(locks[1]);
         Assert.Contains(false, locks[2][1]);
         Assert.False(Bought("unlock_all_items"));
 
-        Buy("unlock_accessories");
+        Play.Buy("unlock_accessories");
         AssertAllUnlocked(locks[2]);
         Assert.True(Bought("unlock_all_items"));
         Assert.Equal(1, PlayerPrefs.GetInt("ItemLock3-1-1"));
@@ -305,9 +300,9 @@ public class ServicesTests
         Play.ToMakeover();
         GameScript game = GameScript.Instance;
 
-        Buy("unlock_all_items");
-        Buy("special_collection");
-        Buy("double_experience");
+        Play.Buy("unlock_all_items");
+        Play.Buy("special_collection");
+        Play.Buy("double_experience");
 
         foreach (bool[][] salon in game.itemLockStatus.Take(3))
             AssertAllUnlocked(salon);
@@ -322,7 +317,7 @@ public class ServicesTests
         Assert.Equal(9865, PlayerPrefs.GetInt("SpecialItems"));
         Assert.True(SpecialEyes().itemUnlocked);
 
-        Buy("remove_ads", "-1");
+        Play.Buy("remove_ads", "-1");
         Assert.Equal("No internet connection. Please connect to the internet and try again.", CantBuyMessage());
         Assert.True(game.shouldShowAds);
         Assert.Empty(Host.errors);
@@ -339,7 +334,7 @@ public class ServicesTests
         float listWidth = game.actionTypesIcons[1].GetComponent<RectTransform>().sizeDelta.x;
         int interstitials = Play.Count("[Java] ShowInterstitial");
 
-        Buy("remove_ads");
+        Play.Buy("remove_ads");
 
         Assert.False(game.shouldShowAds);
         Assert.True(ZenvirixAndroidInApps.removeAdsOwned);
@@ -365,9 +360,9 @@ public class ServicesTests
     {
         Play.Boot();
         Play.ToMakeover();
-        Buy("double_experience");
-        Buy("special_collection");
-        Buy("remove_ads");
+        Play.Buy("double_experience");
+        Play.Buy("special_collection");
+        Play.Buy("remove_ads");
 
         Play.Restart();
         GameObject.Find("ZenvirixAndroidInApps").SendMessage("OnInAppLoad", "0#Billing unavailable");
