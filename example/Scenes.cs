@@ -280,7 +280,7 @@ public static class Scenes
 
 		Picture ("Background", canvas.transform, "Textures/Backgrounds/Main");
 		Action ("PlayButton", canvas.transform, "playGame");
-		Action ("SoundButton", canvas.transform, "setSound");
+		Action ("SoundButton", canvas.transform, "setSound").GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Textures/UI/SoundOn");
 		ButtonsScript crossPromotion = Action ("ButtonCrossPromotion", canvas.transform, "crossPromotionMainMenu");
 		crossPromotion.gameObject.AddComponent<RawImage> ();
 		crossPromotion.gameObject.AddComponent<OfferWallIconChanger> ().listOfIcons = new Texture[] { Resources.Load<Texture2D> ("Textures/OfferWall/Offline0"), Resources.Load<Texture2D> ("Textures/OfferWall/Offline1") };
@@ -391,7 +391,7 @@ public static class Scenes
 		// Menus.
 		game.menuHolder = Obj ("MenuHolder", canvas.transform);
 		Action ("HomeButton", game.menuHolder.transform, "mainMenu");
-		Action ("SoundButton", game.menuHolder.transform, "setSound");
+		Action ("SoundButton", game.menuHolder.transform, "setSound").GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Textures/UI/SoundOn");
 		Action ("StoreButton", game.menuHolder.transform, "openStore");
 		Action ("ResetButton", game.menuHolder.transform, "showResetPopUp");
 		Action ("CrossPromotionButton", game.menuHolder.transform, "crossPromotion");

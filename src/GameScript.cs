@@ -151,6 +151,7 @@ public class GameScript : MonoBehaviour {
 		UnlockLevelItems ();
 		ShowLevel ();
 		SoundManager.Instance.PlaySound (SoundManager.Instance.pickScreenArrival);
+		SoundManager.Instance.SetSound (menuHolder.transform.Find ("SoundButton").gameObject, false);
 
 		StartCoroutine (ZenvirixAndroidInApps.Instance.RefreshInAppPrices ());
 		NotifficationsManager.ClickedNotification ();

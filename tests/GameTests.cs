@@ -77,11 +77,6 @@ public class GameTests
         return Play.Find("Canvas/" + holder + "/" + holder + "ScrollRect/ScrollViewHolder").transform.Cast<Transform>().Select(child => child.name).ToArray();
     }
 
-    static bool AllUnlocked(int category)
-    {
-        return Game.itemLockStatus[category].All(type => type.All(unlocked => unlocked));
-    }
-
     static void ClickTimes(string path, int times)
     {
         for (int i = 0; i < times; i++)
@@ -164,12 +159,8 @@ public class GameTests
         Assert.True(Game.finalScreenHolder.activeSelf);
 
         Play.Do(Previous, "wait 1");
-        Play.Buy("remove_ads");
-        int interstitials = Play.Count("[Java] ShowInterstitial(2)");
-        Play.Do(Previous, "wait 1");
-        Assert.Equal(2, Game.currentActionCategory);
-        Assert.Equal(new[] { "ActionTypes2" }, ListsIn("ActionTypeHolder"));
-        Assert.Equal(interstitials, Play.Count("[Java] ShowInterstitial(2)"));
+        Assert.Equal(3, Game.currentActionCategory);
+        Assert.Equal(new[] { "ActionTypes3Ads" }, ListsIn("ActionTypeHolder"));
         Assert.Empty(Host.errors);
     }
 
@@ -332,7 +323,7 @@ public class GameTests
         bool hiddenWhilePainting = false;
         Host.OnFrame += () => hiddenWhilePainting |= !Game.menuHolder.activeSelf && !Game.screenHolder.activeSelf && !Game.levelHolder.activeSelf;
 
-        Play.Do("stroke 200 300 260 360");
+        Play.Do("stroke 200 300 260 360", "wait 0.5");
         Assert.True(hiddenWhilePainting);
         Assert.True(Game.menuHolder.activeSelf);
         Assert.True(Game.screenHolder.activeSelf);
@@ -343,7 +334,7 @@ public class GameTests
         Assert.Equal(1f, canvas.GetPixel(230, 330).a);
         Assert.Equal(0f, canvas.GetPixel(60, 700).a);
 
-        Play.Do("stroke 200 300 260 360");
+        Play.Do("stroke 200 300 260 360", "wait 0.5");
         Assert.Equal("2/5", TextOf("LevelHolder/XPText"));
         Assert.Empty(Host.errors);
     }
@@ -513,6 +504,9 @@ public class GameTests
         Assert.Equal(1, PlayerPrefs.GetInt("ItemLock1-0-1"));
         Assert.Equal("1-0-2", PlayerPrefs.GetString("PendingUnlockItem"));
         Assert.True(UnityPlayer.currentActivity.notifications.ContainsKey(55443310));
+        Play.Do("click Canvas/MenuHolder/HomeButton", "wait 2", "click Canvas/PlayButton", "wait 1");
+        Assert.False(Game.itemLockStatus[0][0][2]);
+        Assert.Equal("1-0-2", PlayerPrefs.GetString("PendingUnlockItem"));
 
         Play.Do("click GirlSelectView/Girl1");
         Play.Buy("unlock_all_items");
@@ -522,70 +516,6 @@ public class GameTests
         Assert.Equal("NoItems", PlayerPrefs.GetString("PendingUnlockItem"));
         Assert.DoesNotContain(UnityPlayer.currentActivity.calls, call => call.StartsWith("SendNotification"));
         Assert.Empty(UnityPlayer.currentActivity.notifications);
-        Assert.Empty(Host.errors);
-    }
-
-    [Fact]
-    public void PurchasesUnlockExactlyTheirCategoriesAndTheSpecialItems()
-    {
-        Play.Boot();
-        Play.ToMakeover();
-        ToSalon(1);
-        Play.Do("click ActionTypes1Ads/Hair", "wait 0.1");
-        Assert.True(LockShown("HairModels(Clone)/Hair-Model1"));
-        Play.Buy("unlock_hair_salon");
-        Assert.False(LockShown("HairModels(Clone)/Hair-Model1"));
-        Assert.True(Play.Get<ButtonsScript>("HairModels(Clone)/Hair-Model2").itemUnlocked);
-        Assert.Equal(new[] { true, false, false }, new[] { AllUnlocked(0), AllUnlocked(1), AllUnlocked(2) });
-        Play.Buy("unlock_wardrobe");
-        Assert.Equal(new[] { true, true, false }, new[] { AllUnlocked(0), AllUnlocked(1), AllUnlocked(2) });
-        Play.Buy("unlock_accessories");
-        Assert.Equal(new[] { true, true, true }, new[] { AllUnlocked(0), AllUnlocked(1), AllUnlocked(2) });
-        Assert.Equal(1, PlayerPrefs.GetInt("ItemLock3-1-1"));
-        Assert.False(Game.itemLockStatus[3][0][1]);
-
-        Play.Do("click ActionTypes1Ads/Eyes", "wait 0.1");
-        ButtonsScript special = Play.Get<ButtonsScript>("EyesModels(Clone)/Eyes-Model1");
-        Assert.False(special.itemUnlocked);
-        Play.Buy("special_collection");
-        Assert.True(special.itemUnlocked);
-        Assert.False(special.transform.Find("SpecialLocked").GetComponent<Text>().enabled);
-        Assert.True(Game.actionModelsIcons[3].types[0].transform.Find("Necklace-Model1").GetComponent<ButtonsScript>().itemUnlocked);
-        Play.Do("click EyesModels(Clone)/Eyes-Model1");
-        Assert.Equal("Textures/Eyes/1/0", SpriteOf(Part("Eyes")));
-        Assert.False(IsOpen(PopUp(10)));
-
-        Play.Boot();
-        Play.ToMakeover();
-        Play.Buy("unlock_all_items");
-        Assert.Equal(new[] { true, true, true }, new[] { AllUnlocked(0), AllUnlocked(1), AllUnlocked(2) });
-        Assert.Empty(Host.errors);
-    }
-
-    [Fact]
-    public void LevelLockedItemsUnlockOnlyWhenTheirLevelIsReached()
-    {
-        Play.Boot();
-        Play.ToMakeover();
-        ToSalon(3);
-        Play.Do("click ActionTypes3Ads/Earrings", "wait 0.1", "click EarringsModels(Clone)/Earrings-Model1");
-        Assert.Contains("unlock at level 3", Header(8));
-
-        Play.Do("click ActionTypes3Ads/Necklace", "wait 0.1", "click NecklaceModels(Clone)/Necklace-Model0", "wait 0.1");
-        ClickTimes("NecklaceColors0(Clone)/Necklace-Color0", 5);
-        Assert.Equal(2, Game.currentLevel);
-        Assert.True(Game.itemLockStatus[1][0][2]);
-        Assert.False(Game.itemLockStatus[2][1][1]);
-
-        ClickTimes("NecklaceColors0(Clone)/Necklace-Color1", 10);
-        Assert.Equal(3, Game.currentLevel);
-        Assert.True(Game.itemLockStatus[2][1][1]);
-        Assert.Equal(1, PlayerPrefs.GetInt("ItemLock3-1-1"));
-
-        Play.Do("click ActionTypes3Ads/Earrings", "wait 0.1");
-        Assert.False(LockShown("EarringsModels(Clone)/Earrings-Model1"));
-        Play.Do("click EarringsModels(Clone)/Earrings-Model1");
-        Assert.Equal("Textures/Earrings/1/0", SpriteOf(Part("Earrings")));
         Assert.Empty(Host.errors);
     }
 

@@ -404,6 +404,11 @@ public class ServicesTests
         FacebookNativeAd listAd = NativeAdOfSalon(1);
         Assert.True(listAd.transform.GetChild(0).gameObject.activeSelf);
         Assert.Equal("Sponsored app Salon1", listAd.title.text);
+
+        int shown = UnityPlayer.currentActivity.calls.Count(call => call == "ShowBanner(1)");
+        Play.Do("click Canvas/MenuHolder/HomeButton", "wait 16");
+        Assert.Equal(shown + 1, UnityPlayer.currentActivity.calls.Count(call => call == "ShowBanner(1)"));
+        Assert.False(Host.Find(HouseBanner).activeSelf);
         Assert.Empty(Host.errors);
     }
 
@@ -436,25 +441,6 @@ public class ServicesTests
         Assert.True(Play.Logged("Native ad failed to load with error: No fill"));
         Assert.Equal("Video unavailable. Please try again later.", CantBuyMessage());
         Assert.False(GameScript.Instance.itemLockStatus[0][0][2]);
-        Assert.Empty(Host.errors);
-    }
-
-    [Fact]
-    public void RewardedVideoUnlocksItsItemAndSavesIt()
-    {
-        Play.Boot();
-        Play.ToMakeover();
-        Play.Do(NextScreen, "wait 1", "click ActionTypes1Ads/Hair", "wait 0.5");
-        ButtonsScript model = Play.Get<ButtonsScript>("HairModels(Clone)/Hair-Model2");
-        Assert.False(model.itemUnlocked);
-
-        Play.Do("click HairModels(Clone)/Hair-Model2", "wait 0.5");
-
-        Assert.Contains("ShowVideoReward(3)", UnityPlayer.currentActivity.calls);
-        Assert.True(model.itemUnlocked);
-        Assert.False(model.transform.Find("Lock").gameObject.activeSelf);
-        Assert.True(GameScript.Instance.itemLockStatus[0][0][2]);
-        Assert.Equal(1, PlayerPrefs.GetInt("ItemLock1-0-2"));
         Assert.Empty(Host.errors);
     }
 

@@ -16,7 +16,6 @@ public class StartTests
         Assert.Equal("MainScene", Application.loadedLevelName);
         foreach (string name in new[] { "SoundManager", "ZenvirixCMS", "ZenvirixAndroidInApps", "CrossPromotion", "NotifficationsManager" })
             Assert.NotNull(GameObject.Find(name));
-        Assert.Equal(1, Object.FindObjectOfType<SoundManager>() == null ? 0 : 1);
         Assert.True(Play.Logged("[Sound] homeScreenArrival-Voice"));
         Assert.Empty(Host.errors);
     }

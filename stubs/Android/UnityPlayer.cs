@@ -5,8 +5,8 @@
  * objects named ZenvirixCMS and ZenvirixAndroidInApps, at the end of the frame (before the scripts'
  * WaitForEndOfFrame coroutines resume), as the phone's messages arrive. Billing answers unpaid
  * and owns nothing. Settings (environment variables): GAME_ADS_FILL (1: ads fill, 0: they don't),
- * GAME_NOTIFICATION_CLICKED (1: the app was opened from the reminder), GAME_PERMISSION (GRANTED or
- * DENIED), GAME_SERVER_VALUE (what getValueFromServer returns).
+ * GAME_NOTIFICATION_CLICKED (1: the app was opened from the reminder; the launch's first ask answers
+ * true), GAME_PERMISSION (GRANTED or DENIED), GAME_SERVER_VALUE (what getValueFromServer returns).
  */
 using System;
 using System.Collections.Generic;
@@ -67,7 +67,9 @@ namespace com.unity3d.player
         public readonly Dictionary<int, string> notifications = new Dictionary<int, string>();
         public readonly List<string> calls = new List<string>();
         public bool adsRemoved;
-        bool billingReady, cmsReady;
+        bool billingReady, cmsReady, notificationAsked;
+        const float BannerRefresh = 10f;
+        float bannerHiddenAt = -1f;
 
         bool AdsReady { get { return UnityPlayer.adsFill && !adsRemoved; } }
 
@@ -95,6 +97,11 @@ namespace com.unity3d.player
                 cmsReady = true;
                 Send(CMS, "OnCMSReady", "true");
             }
+            if (bannerHiddenAt >= 0f && Time.realtimeSinceStartup - bannerHiddenAt >= BannerRefresh)
+            {
+                bannerHiddenAt = -1f;
+                if (AdsReady) Send(CMS, "OnBannerAvailability", "Available#1");
+            }
         }
 
         public void IsBannerAvailable(string id)
@@ -106,11 +113,17 @@ namespace com.unity3d.player
         public void ShowBanner(string id)
         {
             Record("ShowBanner(" + id + ")");
+            bannerHiddenAt = -1f;
             if (AdsReady) Send(CMS, "OnBannerShown", id);
             else if (!adsRemoved) Send(CMS, "OnBannerAvailability", "Unavailable#" + id);
         }
 
-        public void HideBanner() { Record("HideBanner()"); }
+        // A hidden banner loads again and reports that it is available after the refresh period.
+        public void HideBanner()
+        {
+            Record("HideBanner()");
+            if (AdsReady) bannerHiddenAt = Time.realtimeSinceStartup;
+        }
 
         public void IsInterstitialAvailable(string id)
         {
@@ -177,8 +190,10 @@ namespace com.unity3d.player
 
         public bool IsNotificationClicked(string unused)
         {
-            Record("IsNotificationClicked() = " + UnityPlayer.notificationClicked);
-            return UnityPlayer.notificationClicked;
+            bool clicked = UnityPlayer.notificationClicked && !notificationAsked;
+            notificationAsked = true;
+            Record("IsNotificationClicked() = " + clicked);
+            return clicked;
         }
 
         public void SendNotification(string seconds, string text, int id)
