@@ -10,11 +10,9 @@ namespace com.zenvirix.androidutils
 {
     public class Utils
     {
-        object context;
-
         public static Utils CreateInstance() { return new Utils(); }
 
-        public void setContext(object activity) { context = activity; }
+        public void setContext(object activity) { }
 
         public string returnGalleryFolder() { return Path.Combine(Application.persistentDataPath, "Pictures"); }
 
