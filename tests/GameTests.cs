@@ -9,7 +9,6 @@ using Xunit;
 
 public class GameTests
 {
-    const string Next = "click Canvas/ScreenHolder/NextScreenIcon";
     const string Previous = "click Canvas/ScreenHolder/PreviousScreenIcon";
     const string ResetYes = "click Canvas/PopUps/PopUpReset/AnimationHolder/Body/ContentHolder/YesButton";
     const string Contest = "Canvas/PopUps/PopUpContest/AnimationHolder/Body/ContentHolder/";
@@ -23,7 +22,7 @@ public class GameTests
     {
         for (int screen = Game.currentActionCategory; screen < salon; screen++)
         {
-            Play.Do(Next, "wait 1");
+            Play.Do(Play.Next, "wait 1");
         }
     }
 
@@ -133,7 +132,7 @@ public class GameTests
         Play.ToMakeover();
         Assert.Equal(new[] { "ActionTypes0Ads" }, ListsIn("ActionTypeHolder"));
 
-        Play.Do(Next);
+        Play.Do(Play.Next);
         Assert.True(Game.fadeHolder.activeSelf);
         Assert.Equal(0, Game.currentActionCategory);
         Play.Do("wait 1");
@@ -463,7 +462,7 @@ public class GameTests
         Assert.True(Game.tutorialNextScreen.activeSelf);
         Assert.True(Play.Logged("[Sound] applyLastFacialCareItem-Voice"));
 
-        Play.Do(Next, "wait 1");
+        Play.Do(Play.Next, "wait 1");
         Assert.False(Game.tutorialNextScreen.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("TutorialNextScreenWatched"));
         Assert.True(Game.tutorialClick.activeSelf);
@@ -483,7 +482,7 @@ public class GameTests
         Assert.False(Game.tutorialDrag.activeSelf);
         Play.Do("drag ActionTypes0Ads/MoisturisingCreme-Apply 100 100 120 300", "wait 0.1");
         Assert.False(Game.tutorialNextScreen.activeSelf);
-        Play.Do(Next, "wait 1");
+        Play.Do(Play.Next, "wait 1");
         Assert.False(Game.tutorialClick.activeSelf);
         Assert.Empty(Host.errors);
     }
@@ -564,7 +563,7 @@ public class GameTests
 
         Play.Do("click " + Contest + "Result/CloseContestButton", Previous, "wait 1", "click ActionTypes3Ads/Necklace", "wait 0.1");
         ClickTimes("NecklaceModels(Clone)/Necklace-Model0", 4);
-        Play.Do(Next, "wait 1", "click Canvas/FinalScreenHolder/ContestButton", "wait 1.1");
+        Play.Do(Play.Next, "wait 1", "click Canvas/FinalScreenHolder/ContestButton", "wait 1.1");
         Assert.Equal("Place 1", TextOf(Contest + "PlaceText"));
         Assert.False(Play.Find(Contest + "VideoOffer").activeSelf);
         Assert.Equal("Your girl took place 1!", TextOf(Contest + "Result/ResultText"));

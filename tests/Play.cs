@@ -15,6 +15,8 @@ using Xunit;
 
 public static class Play
 {
+    public const string Next = "click Canvas/ScreenHolder/NextScreenIcon";
+
     static readonly List<(FieldInfo field, object value)> initial = Snapshot();
 
     static IEnumerable<FieldInfo> StaticFields()

@@ -11,7 +11,6 @@ public class ServicesTests
     const string StoreItems = "Canvas/PopUps/PopUpStore/AnimationHolder/Body/ContentHolder/ContentBg/ScrollView/";
     const string CantBuyText = "Canvas/PopUps/PopUpCantBuy/AnimationHolder/Body/ContentHolder/TextBG/TextHeader";
     const string HouseBanner = "Canvas/ZenvirixBanner/AnimationHolder";
-    const string NextScreen = "click Canvas/ScreenHolder/NextScreenIcon";
 
     static readonly Color32 Clear = new Color32(0, 0, 0, 0);
     static readonly Color32 Red = new Color32(255, 0, 0, 255);
@@ -268,7 +267,7 @@ public class ServicesTests
     {
         Play.Boot();
         Play.ToMakeover();
-        Play.Do(NextScreen, "wait 1", "click ActionTypes1Ads/Hair", "wait 0.5");
+        Play.Do(Play.Next, "wait 1", "click ActionTypes1Ads/Hair", "wait 0.5");
         ButtonsScript lockedHair = Play.Get<ButtonsScript>("HairModels(Clone)/Hair-Model2");
         Assert.True(lockedHair.transform.Find("Lock").gameObject.activeSelf);
         bool[][][] locks = GameScript.Instance.itemLockStatus;
@@ -328,7 +327,7 @@ public class ServicesTests
     {
         Play.Boot();
         Play.ToMakeover();
-        Play.Do(NextScreen, "wait 1");
+        Play.Do(Play.Next, "wait 1");
         GameScript game = GameScript.Instance;
         FacebookNativeAd listAd = NativeAdOfSalon(1);
         float listWidth = game.actionTypesIcons[1].GetComponent<RectTransform>().sizeDelta.x;
@@ -349,7 +348,7 @@ public class ServicesTests
         Assert.Contains("HideBanner()", UnityPlayer.currentActivity.calls);
         Assert.Contains("RemoveAds()", UnityPlayer.currentActivity.calls);
 
-        Play.Do(NextScreen, "wait 1");
+        Play.Do(Play.Next, "wait 1");
         Assert.Equal(interstitials, Play.Count("[Java] ShowInterstitial"));
         Assert.Equal("ActionTypes2", Host.Find("Canvas/ActionTypeHolder/ActionTypeHolderScrollRect/ScrollViewHolder").transform.GetChild(0).name);
         Assert.Empty(Host.errors);
@@ -399,7 +398,7 @@ public class ServicesTests
         Assert.False(Host.Find(HouseBanner).activeSelf);
         Play.Do("wait 0.5");
         Assert.Equal("Sponsored app Salon0", NativeAdOfSalon(0).title.text);
-        Play.Do(NextScreen, "wait 1");
+        Play.Do(Play.Next, "wait 1");
         Assert.Contains("ShowInterstitial(2)", UnityPlayer.currentActivity.calls);
         FacebookNativeAd listAd = NativeAdOfSalon(1);
         Assert.True(listAd.transform.GetChild(0).gameObject.activeSelf);
@@ -436,7 +435,7 @@ public class ServicesTests
         Play.ToMakeover();
         Play.Do("wait 1");
         Assert.True(Host.Find(HouseBanner).activeSelf);
-        Play.Do(NextScreen, "wait 1", "click ActionTypes1Ads/Hair", "wait 0.5", "click HairModels(Clone)/Hair-Model2", "wait 0.5");
+        Play.Do(Play.Next, "wait 1", "click ActionTypes1Ads/Hair", "wait 0.5", "click HairModels(Clone)/Hair-Model2", "wait 0.5");
         Assert.False(NativeAdOfSalon(1).transform.GetChild(0).gameObject.activeSelf);
         Assert.True(Play.Logged("Native ad failed to load with error: No fill"));
         Assert.Equal("Video unavailable. Please try again later.", CantBuyMessage());
@@ -449,10 +448,10 @@ public class ServicesTests
     {
         Play.Boot();
         Play.ToMakeover();
-        Play.Do(NextScreen, "wait 1", NextScreen, "wait 1", NextScreen, "wait 1");
+        Play.Do(Play.Next, "wait 1", Play.Next, "wait 1", Play.Next, "wait 1");
         Assert.Equal("Sponsored app Salon3", NativeAdOfSalon(3).title.text);
 
-        Play.Do(NextScreen, "wait 1");
+        Play.Do(Play.Next, "wait 1");
         int loads = Play.Count("Usao u Load Add");
         Play.Do("wait 9");
         Assert.Equal(loads, Play.Count("Usao u Load Add"));
