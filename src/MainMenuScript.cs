@@ -21,6 +21,7 @@ public class MainMenuScript : MonoBehaviour
     void Start()
     {
         SoundManager.Instance.PlaySound(SoundManager.Instance.homeScreenArrival);
+        SoundManager.Instance.SetSound(transform.Find("SoundButton").gameObject, false);
     }
     #endregion
 

@@ -216,9 +216,12 @@ public class MenuTests
         Assert.Equal(0, SoundManager.soundOn);
         Assert.Equal(0, SoundManager.musicOn);
         Assert.False(Play.Logged("[Sound]"));
+        Assert.Same(Play.Get<Image>("Canvas/SoundOffIcon").sprite, Play.Get<Image>("Canvas/SoundButton").sprite);
         Play.Do("key escape", "click Canvas/PlayButton", "wait 1");
         Assert.Same(Play.Get<Image>("Canvas/SoundOffIcon").sprite, Play.Get<Image>("Canvas/MenuHolder/SoundButton").sprite);
-        Play.Do("click Canvas/MenuHolder/HomeButton", "wait 1", "click Canvas/SoundButton");
+        Play.Do("click Canvas/MenuHolder/SoundButton", "click Canvas/MenuHolder/SoundButton", "click Canvas/MenuHolder/HomeButton", "wait 1");
+        Assert.Same(Play.Get<Image>("Canvas/SoundOffIcon").sprite, Play.Get<Image>("Canvas/SoundButton").sprite);
+        Play.Do("click Canvas/SoundButton");
         Assert.Equal(1, SoundManager.soundOn);
         Assert.Equal(1, SoundManager.musicOn);
         Assert.Same(Play.Get<Image>("Canvas/SoundOnIcon").sprite, Play.Get<Image>("Canvas/SoundButton").sprite);
