@@ -399,7 +399,7 @@ public class ButtonsDragScript : MonoBehaviour, IBeginDragHandler, IDragHandler,
 
         shouldDragItem = Mathf.Abs(firstClickMousePos.y - Input.mousePosition.y) > Mathf.Abs(firstClickMousePos.x - Input.mousePosition.x) || gameObject.name == "GirlCucumberLeft" || gameObject.name == "GirlCucumberRight";
 
-        string scrollbarName = "ActionTypeScrollbarScript";
+        string scrollbarName = categoryIndex == 4 ? "GirlSelectorScrollbarScript" : "ActionTypeScrollbarScript";
         if(!shouldDragItem) {
             GameObject.Find(scrollbarName).GetComponent<ScrollControlScript>().scrollRect.GetComponent<ScrollRect>().OnBeginDrag(pData);
             SoundManager.Instance.PlaySound(SoundManager.Instance.swipeScrollbar);

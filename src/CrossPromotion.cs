@@ -82,7 +82,7 @@ public class CrossPromotion : MonoBehaviour {
 		
 		
 
-		if(www.isDone){
+		if(www.isDone && www.error == null){
 			internetOn = true;
 		}else{
 			internetOn = false;
@@ -152,6 +152,7 @@ public class CrossPromotion : MonoBehaviour {
 									ListGamesOfferWall.Add (AppForPromotion);
 
 								} 
+								iconTex.Dispose ();
 
 						
 					

@@ -63,6 +63,11 @@ public class FacebookNativeAd : MonoBehaviour
             return;
         }
 
+        if (this.nativeAd)
+        {
+            this.nativeAd.Dispose();
+        }
+
         var nativeAd = new AudienceNetwork.NativeAd(placementID);
         this.nativeAd = nativeAd;
         nativeAd.RegisterGameObjectForImpression(this.gameObject, new Button[] { callToActionButton });
@@ -100,6 +105,7 @@ public class FacebookNativeAd : MonoBehaviour
         if(!ZenvirixAndroidInApps.removeAdsOwned)
         {
         nativeAd.LoadAd();
+        CancelLoading();
         this.Invoke("LoadAd", 8);
         }
     }
@@ -155,7 +161,7 @@ public class FacebookNativeAd : MonoBehaviour
 
     public void GoToMarket()
     {
-        Application.OpenURL("https://play.google.com/store/apps/details?id=com.High.School.Dress.Up.Game&amp;referrer=utm_source=Native&amp;utm_campaign=Native");
+        Application.OpenURL("https://play.google.com/store/apps/details?id=com.High.School.Dress.Up.Game&referrer=utm_source=Native&utm_campaign=Native");
     }
 
     void OnBecameVisible()

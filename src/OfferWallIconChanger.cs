@@ -14,6 +14,7 @@ public class OfferWallIconChanger : MonoBehaviour {
 	}
 	
 	void OnEnable () {
+		currentIconNumber = 0;
 		if (CrossPromotion.internetOn && CrossPromotion.hasData) {
 			StartCoroutine ("ChangeIconOnline");
 		} else {

@@ -120,7 +120,7 @@ public class ScrollControlScript : MonoBehaviour {
 	public void SnapScroll ()
 	{
 		// Mathf.Lerp clamps its step to 1, so once currentScrollStep reaches 1 the result equals
-		// endScrollPos exactly and the check below ends the snap.
+		// endScrollPos up to float rounding and the check below ends the snap.
 		float valueLerp = Mathf.Lerp (startScrollPos, endScrollPos, currentScrollStep);
 
 		scrollbar.GetComponent<Scrollbar> ().value = valueLerp;
@@ -131,7 +131,7 @@ public class ScrollControlScript : MonoBehaviour {
 		if (currentScrollStep > 0.5f)
 			SelectMiddleGirl ();
 
-		if (valueLerp == endScrollPos)
+		if (Mathf.Approximately (valueLerp, endScrollPos))
 		{
 			startSnapping = false;
 			currentScrollStep = 0;
@@ -172,7 +172,7 @@ public class ScrollControlScript : MonoBehaviour {
 		{			
 			if (scrollRect.transform.Find ("ScrollViewHolder").childCount > 0)
 			{
-				for (int i = 0; i < scrollRect.transform.Find ("ScrollViewHolder").childCount; i++)
+				for (int i = scrollRect.transform.Find ("ScrollViewHolder").childCount - 1; i >= 0; i--)
 				{
 					// Shared views are parked in the ad or no-ad holder by whether they carry an
 					// ad handler, so they survive for reuse.
@@ -194,7 +194,7 @@ public class ScrollControlScript : MonoBehaviour {
 
 				if (scrollRect.transform.Find ("ScrollViewHolder").childCount > 0)
 				{
-					for (int i = 0; i < scrollRect.transform.Find ("ScrollViewHolder").childCount; i++)
+					for (int i = scrollRect.transform.Find ("ScrollViewHolder").childCount - 1; i >= 0; i--)
 					{
 						// On a screen change old views are parked; for any other action the old
 						// view is an instantiated copy and is destroyed.

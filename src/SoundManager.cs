@@ -168,12 +168,12 @@ public class SoundManager : MonoBehaviour
     {
 
         // Play is called only when the source is not already playing, so this can run every frame
-        // without restarting the loop; both branches need soundOn to be 1.
+        // without restarting the loop; only starting it needs soundOn to be 1.
         if (aSource.clip != null && soundOn == 1 && !aSource.isPlaying && shouldPlay)
         {
             aSource.Play();
         }
-        else if (aSource.clip != null && soundOn == 1 && aSource.isPlaying && !shouldPlay)
+        else if (aSource.clip != null && aSource.isPlaying && !shouldPlay)
         {
             aSource.Stop();
         }

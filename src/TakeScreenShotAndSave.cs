@@ -25,26 +25,27 @@ public class TakeScreenShotAndSave : MonoBehaviour
 
     /// <summary>
     /// Both paths get a trailing slash only after the folders are created, so later code can append
-    /// a file name directly.
+    /// a file name directly. Without a gallery folder the album path stays empty.
     /// </summary>
     private void Awake()
     {
         ZenvirixCMS.Instance.CheckForPermission("STORAGE");
 
         screenshotsPath = Application.persistentDataPath + "/" + directoryName;
-        albumPath = ReturnGalleryFolder () + "/" + directoryName;
+        string galleryFolder = ReturnGalleryFolder ();
+        albumPath = galleryFolder + "/" + directoryName;
         if (!Directory.Exists(screenshotsPath))
         {
           Directory.CreateDirectory(screenshotsPath);
         }
 
-        if (!Directory.Exists(albumPath))
+        if (galleryFolder != string.Empty && !Directory.Exists(albumPath))
         {
             Directory.CreateDirectory(albumPath);
         }
 
         screenshotsPath += "/";
-        albumPath += "/";
+        albumPath = galleryFolder != string.Empty ? albumPath + "/" : string.Empty;
     }
 
     #endregion
@@ -129,6 +130,7 @@ public class TakeScreenShotAndSave : MonoBehaviour
         texture.Apply(false, false);
 
         var bytes = texture.EncodeToPNG();
+        Destroy(texture);
 
         string filePath = screenshotsPath + fName;
 

@@ -188,7 +188,7 @@ public class ZenvirixCMS : MonoBehaviour {
 				Debug.Log("BANNER UNAVAILABLE");
     			bannerReady = false;
     			bannerVisible = false;
-    			if (GameObject.Find("Canvas/ZenvirixBanner") != null) {
+    			if (!ZenvirixAndroidInApps.removeAdsOwned && GameObject.Find("Canvas/ZenvirixBanner") != null) {
 		    		GameObject.Find("Canvas/ZenvirixBanner").GetComponent<ZenvirixBanner>().ShowZenvirixBanner();
 		    	}
 

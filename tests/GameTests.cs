@@ -196,6 +196,14 @@ public class GameTests
         Assert.Equal(1, Play.Count("[Sound] selectWardrobe"));
         Play.Do("click DressModels(Clone)/Dress-Model6");
         Assert.Equal(2, Play.Count("[Sound] selectWardrobe"));
+
+        Scrollbar models = Play.Get<Scrollbar>("Canvas/ActionModelHolder/ActionModelHolderScrollbar");
+        Play.Do("drag ActionModelHolderScrollRect 200 300 200 295", "wait 1");
+        float snapped = models.value;
+        List<float> values = new List<float>();
+        Host.OnFrame += () => values.Add(models.value);
+        Play.Do("drag ActionModelHolderScrollRect 200 300 200 250");
+        Assert.True(values[values.Count - 3] > snapped + 0.02f);
         Assert.Empty(Host.errors);
     }
 

@@ -254,6 +254,11 @@ public class MenuTests
         Assert.Equal(1, Play.Count("[Sound] runningShower-Sound"));
         sounds.PlaySoundLooped(sounds.runningShower, false);
         Assert.False(sounds.runningShower.isPlaying);
+        sounds.PlaySoundLooped(sounds.steamFace, true);
+        Play.Do("click Canvas/SoundButton");
+        sounds.PlaySoundLooped(sounds.steamFace, false);
+        Assert.False(sounds.steamFace.isPlaying);
+        Play.Do("click Canvas/SoundButton");
 
         sounds.PlaySound(sounds.buttonClick3);
         SoundManager.soundOn = 0;

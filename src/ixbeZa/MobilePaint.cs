@@ -286,7 +286,7 @@ public class MobilePaint : MonoBehaviour {
         {
             if (hideUIWhilePainting && isUIVisible) HideUI();
 
-            if (eventSystem.currentSelectedGameObject == null && GameScript.Instance.currentActionCategory == 1 && GameScript.Instance.currentActionType == 0)
+            if ((eventSystem == null || eventSystem.currentSelectedGameObject == null) && GameScript.Instance.currentActionCategory == 1 && GameScript.Instance.currentActionType == 0)
             {
                 GameScript.Instance.ShowHideUI(false);
             }
@@ -369,7 +369,7 @@ public class MobilePaint : MonoBehaviour {
         if (Input.GetMouseButtonUp(0))
         {
             if (hideUIWhilePainting && !isUIVisible) ShowUI();
-            if (eventSystem.currentSelectedGameObject == null && GameScript.Instance.currentActionCategory == 1 && GameScript.Instance.currentActionType == 0)
+            if ((eventSystem == null || eventSystem.currentSelectedGameObject == null) && GameScript.Instance.currentActionCategory == 1 && GameScript.Instance.currentActionType == 0)
             {
                 GameScript.Instance.ShowHideUI(true);
                 GameScript.Instance.AddXP();
@@ -438,7 +438,7 @@ public class MobilePaint : MonoBehaviour {
 
                 if (hideUIWhilePainting && isUIVisible) HideUI();
 
-                if (eventSystem.currentSelectedGameObject == null && GameScript.Instance.currentActionCategory == 1 && GameScript.Instance.currentActionType == 0)
+                if ((eventSystem == null || eventSystem.currentSelectedGameObject == null) && GameScript.Instance.currentActionCategory == 1 && GameScript.Instance.currentActionType == 0)
                 {
                     GameScript.Instance.ShowHideUI(false);
                 }
@@ -531,7 +531,7 @@ public class MobilePaint : MonoBehaviour {
         {
             fingerDown = false;
             if (hideUIWhilePainting && !isUIVisible) ShowUI();
-            if (eventSystem.currentSelectedGameObject == null && GameScript.Instance.currentActionCategory == 1 && GameScript.Instance.currentActionType == 0)
+            if ((eventSystem == null || eventSystem.currentSelectedGameObject == null) && GameScript.Instance.currentActionCategory == 1 && GameScript.Instance.currentActionType == 0)
             {
                 GameScript.Instance.ShowHideUI(true);
                 GameScript.Instance.AddXP();
@@ -698,10 +698,10 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (lockMaskPixels[p] == 1)
                                 {
-                                    pixels[p] = (byte)Mathf.Lerp(pixels[p], customBrushBytes[b], customBrushBytes[b + 3] * brushAlphaStrength);
-                                    pixels[p + 1] = (byte)Mathf.Lerp(pixels[p + 1], customBrushBytes[b + 1], customBrushBytes[b + 3] * brushAlphaStrength);
-                                    pixels[p + 2] = (byte)Mathf.Lerp(pixels[p + 2], customBrushBytes[b + 2], customBrushBytes[b + 3] * brushAlphaStrength);
-                                    pixels[p + 3] = (byte)Mathf.Lerp(pixels[p + 3], customBrushBytes[b + 3], customBrushBytes[b + 3] * brushAlphaStrength);
+                                    pixels[p] = (byte)Mathf.Lerp(pixels[p], customBrushBytes[b], (customBrushBytes[b + 3] / 255f) * brushAlphaStrength);
+                                    pixels[p + 1] = (byte)Mathf.Lerp(pixels[p + 1], customBrushBytes[b + 1], (customBrushBytes[b + 3] / 255f) * brushAlphaStrength);
+                                    pixels[p + 2] = (byte)Mathf.Lerp(pixels[p + 2], customBrushBytes[b + 2], (customBrushBytes[b + 3] / 255f) * brushAlphaStrength);
+                                    pixels[p + 3] = (byte)Mathf.Lerp(pixels[p + 3], customBrushBytes[b + 3], (customBrushBytes[b + 3] / 255f) * brushAlphaStrength);
                                 }
                             }
                         }
@@ -735,9 +735,9 @@ public class MobilePaint : MonoBehaviour {
                         { // additive colors not used
                             if (useLockArea && lockMaskPixels[p] == 1)
                             {
-                                float y = Mathf.Repeat((py + i), customPatternWidth);
+                                float y = Mathf.Repeat((py + i), customPatternHeight);
                                 float x = Mathf.Repeat((px + j), customPatternWidth);
-                                int v = (int)Mathf.Repeat(((customPatternWidth * x) + y) * 4, patternBrushBytes.Length);
+                                int v = (int)Mathf.Repeat(((customPatternWidth * y) + x) * 4, patternBrushBytes.Length);
 
                                 pixels[p] = patternBrushBytes[v];
                                 pixels[p + 1] = patternBrushBytes[v + 1];
@@ -2040,7 +2040,7 @@ public class MobilePaint : MonoBehaviour {
 
     public Texture2D GetCanvasAsTexture()
     {
-        Texture2D textureWithImage = new Texture2D((int)(texWidth / resolutionScaler), (int)(texHeight / resolutionScaler), TextureFormat.RGBA32, false);
+        Texture2D textureWithImage = new Texture2D(texWidth, texHeight, TextureFormat.RGBA32, false);
         textureWithImage.LoadRawTextureData(pixels);
         textureWithImage.Apply(false);
         return textureWithImage;
@@ -2098,10 +2098,10 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (lockMaskPixels[p] == 1)
                                 {
-                                    pixels[p] = (byte)Mathf.Lerp(pixels[p], customBrushBytes[b], customBrushBytes[b + 3] * brushAlphaStrength);
-                                    pixels[p + 1] = (byte)Mathf.Lerp(pixels[p + 1], customBrushBytes[b + 1], customBrushBytes[b + 3] * brushAlphaStrength);
-                                    pixels[p + 2] = (byte)Mathf.Lerp(pixels[p + 2], customBrushBytes[b + 2], customBrushBytes[b + 3] * brushAlphaStrength);
-                                    pixels[p + 3] = (byte)Mathf.Lerp(pixels[p + 3], customBrushBytes[b + 3], customBrushBytes[b + 3] * brushAlphaStrength);
+                                    pixels[p] = (byte)Mathf.Lerp(pixels[p], customBrushBytes[b], (customBrushBytes[b + 3] / 255f) * brushAlphaStrength);
+                                    pixels[p + 1] = (byte)Mathf.Lerp(pixels[p + 1], customBrushBytes[b + 1], (customBrushBytes[b + 3] / 255f) * brushAlphaStrength);
+                                    pixels[p + 2] = (byte)Mathf.Lerp(pixels[p + 2], customBrushBytes[b + 2], (customBrushBytes[b + 3] / 255f) * brushAlphaStrength);
+                                    pixels[p + 3] = (byte)Mathf.Lerp(pixels[p + 3], customBrushBytes[b + 3], (customBrushBytes[b + 3] / 255f) * brushAlphaStrength);
                                 }
                             }
                         }
@@ -2133,9 +2133,9 @@ public class MobilePaint : MonoBehaviour {
                                         break;
 
                                     case BrushProperties.Pattern:
-                                        float y1 = Mathf.Repeat((py + i), customPatternWidth);
+                                        float y1 = Mathf.Repeat((py + i), customPatternHeight);
                                         float x1 = Mathf.Repeat((px + j), customPatternWidth);
-                                        int v = (int)Mathf.Repeat(((customPatternWidth * x1) + y1) * 4, patternBrushBytes.Length);
+                                        int v = (int)Mathf.Repeat(((customPatternWidth * y1) + x1) * 4, patternBrushBytes.Length);
 
                                         pixels[p] = patternBrushBytes[v];
                                         pixels[p + 1] = patternBrushBytes[v + 1];
@@ -2178,9 +2178,9 @@ public class MobilePaint : MonoBehaviour {
                                             break;
 
                                         case BrushProperties.Pattern:
-                                            float y1 = Mathf.Repeat((py + i), customPatternWidth);
+                                            float y1 = Mathf.Repeat((py + i), customPatternHeight);
                                             float x1 = Mathf.Repeat((px + j), customPatternWidth);
-                                            int v = (int)Mathf.Repeat(((customPatternWidth * x1) + y1) * 4, patternBrushBytes.Length);
+                                            int v = (int)Mathf.Repeat(((customPatternWidth * y1) + x1) * 4, patternBrushBytes.Length);
 
                                             pixels[p] = (byte)Mathf.Lerp(pixels[p], patternBrushBytes[v], (paintColor.a / 255f) * brushAlphaStrength);
                                             pixels[p + 1] = (byte)Mathf.Lerp(pixels[p + 1], patternBrushBytes[v + 1], (paintColor.a / 255f) * brushAlphaStrength);
@@ -2221,7 +2221,7 @@ public class MobilePaint : MonoBehaviour {
                                     case BrushProperties.Pattern:
                                         float y1 = Mathf.Repeat(py + i, customPatternHeight - 1);
                                         float x1 = Mathf.Repeat(px + j, customPatternWidth - 1);
-                                        int v = (int)Mathf.Repeat(((customPatternWidth * x1) + y1) * 4, patternBrushBytes.Length);
+                                        int v = (int)Mathf.Repeat(((customPatternWidth * y1) + x1) * 4, patternBrushBytes.Length);
 
                                         pixels[p] = patternBrushBytes[v];
                                         pixels[p + 1] = patternBrushBytes[v + 1];
@@ -2303,6 +2303,7 @@ public class MobilePaint : MonoBehaviour {
                 p += 4;
             }
         }
+        Destroy(resizedBrush);
 
         customBrushWidthHalf = (int)(customBrushWidth * 0.5f);
         texWidthMinusCustomBrushWidth = texWidth - customBrushWidth;
@@ -2342,6 +2343,7 @@ public class MobilePaint : MonoBehaviour {
                 p += 4;
             }
         }
+        Destroy(resizedBrush);
 
         customBrushWidthHalf = (int)(customBrushWidth * 0.5f);
         texWidthMinusCustomBrushWidth = texWidth - customBrushWidth;
@@ -2365,7 +2367,7 @@ public class MobilePaint : MonoBehaviour {
                 {
                     int x = px - customBrushWidthHalf + j;
                     int y = py - Mathf.RoundToInt((float)(customBrushHeight / 2)) + i;
-                    float rot = 0.017453292f * stickerRotation;
+                    float rot = 0.017453292f * rotation;
                     float tx = Mathf.Cos(rot) * (x - px) - Mathf.Sin(rot) * (y - py) + px;
                     float ty = Mathf.Sin(rot) * (x - px) + Mathf.Cos(rot) * (y - py) + py;
 
