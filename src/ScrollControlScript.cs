@@ -66,21 +66,21 @@ public class ScrollControlScript : MonoBehaviour {
 	{		
 		if (mainHolder.name == "GirlSelector")
 		{
-			int selectedFish = 0;
+			int selectedGirl = 0;
 			for (int i = 0; i < (int) numOfScreens; i++)
 			{
 				if (scrollbar.GetComponent<Scrollbar> ().value < (i * scrollDistance + scrollDistance / 2)
 					&& scrollbar.GetComponent<Scrollbar> ().value > (i * scrollDistance - scrollDistance / 2))
-					selectedFish = i;				
+					selectedGirl = i;				
 			}
 
 			// Animations play only when the nearest page changes, so calling this every frame of a
 			// snap does not restart them.
-			if (selectedFish != playedAnimationForScreen)
+			if (selectedGirl != playedAnimationForScreen)
 			{
-				scrollRect.transform.Find ("ScrollViewHolder/GirlSelectView").GetChild (selectedFish).GetComponent<Animator> ().Play ("GirlSelectorSelect");
+				scrollRect.transform.Find ("ScrollViewHolder/GirlSelectView").GetChild (selectedGirl).GetComponent<Animator> ().Play ("GirlSelectorSelect");
 				scrollRect.transform.Find ("ScrollViewHolder/GirlSelectView").GetChild (playedAnimationForScreen).GetComponent<Animator> ().Play ("GirlSelectorDeselect");
-				playedAnimationForScreen = selectedFish;
+				playedAnimationForScreen = selectedGirl;
 			}
 		}
 	}
