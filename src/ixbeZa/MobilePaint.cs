@@ -773,8 +773,8 @@ public class MobilePaint : MonoBehaviour {
         q.Enqueue(x);
         s.Enqueue(y);
 
-        int x2;
-        int y3;
+        int px;
+        int py;
         int pixelToCheck = 0;
 
         // allocate to store pixel information for which pixesl are alredy processed
@@ -783,19 +783,19 @@ public class MobilePaint : MonoBehaviour {
         while (q.Count > 0)
         {
             // pop
-            x2 = q.Dequeue();
-            y3 = s.Dequeue();
+            px = q.Dequeue();
+            py = s.Dequeue();
 
             //NORTH
-            if (y3 - 1 > -1)
+            if (py - 1 > -1)
             { // if not crossing topedge
-                pixelToCheck = (texWidth * (y3 - 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py - 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (maskPixels[pixelToCheck] == targetColorR && maskPixels[pixelToCheck + 1] == targetColorG && maskPixels[pixelToCheck + 2] == targetColorB && maskPixels[pixelToCheck + 3] == targetColorA)
                     {
-                        q.Enqueue(x2);
-                        s.Enqueue(y3 - 1);
+                        q.Enqueue(px);
+                        s.Enqueue(py - 1);
                         DrawPoint(pixelToCheck);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
@@ -803,15 +803,15 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //EAST
-            if (x2 + 1 < texWidth)
+            if (px + 1 < texWidth)
             { // if not crossing rightedge
-                pixelToCheck = (texWidth * (y3) + (x2 + 1)) * 4;
+                pixelToCheck = (texWidth * (py) + (px + 1)) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (maskPixels[pixelToCheck] == targetColorR && maskPixels[pixelToCheck + 1] == targetColorG && maskPixels[pixelToCheck + 2] == targetColorB && maskPixels[pixelToCheck + 3] == targetColorA)
                     {
-                        q.Enqueue(x2 + 1);
-                        s.Enqueue(y3);
+                        q.Enqueue(px + 1);
+                        s.Enqueue(py);
                         DrawPoint(pixelToCheck);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
@@ -819,15 +819,15 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //WEST
-            if (x2 - 1 > -1)
+            if (px - 1 > -1)
             { // if not crossing leftedge
-                pixelToCheck = (texWidth * (y3) + x2 - 1) * 4;
+                pixelToCheck = (texWidth * (py) + px - 1) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (maskPixels[pixelToCheck] == targetColorR && maskPixels[pixelToCheck + 1] == targetColorG && maskPixels[pixelToCheck + 2] == targetColorB && maskPixels[pixelToCheck + 3] == targetColorA)
                     {
-                        q.Enqueue(x2 - 1);
-                        s.Enqueue(y3);
+                        q.Enqueue(px - 1);
+                        s.Enqueue(py);
                         DrawPoint(pixelToCheck);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
@@ -835,15 +835,15 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //SOUTH
-            if (y3 + 1 < texHeight)
+            if (py + 1 < texHeight)
             { // if not crossing bottomedge
-                pixelToCheck = (texWidth * (y3 + 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py + 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (maskPixels[pixelToCheck] == targetColorR && maskPixels[pixelToCheck + 1] == targetColorG && maskPixels[pixelToCheck + 2] == targetColorB && maskPixels[pixelToCheck + 3] == targetColorA)
                     {
-                        q.Enqueue(x2);
-                        s.Enqueue(y3 + 1);
+                        q.Enqueue(px);
+                        s.Enqueue(py + 1);
                         DrawPoint(pixelToCheck);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
@@ -876,60 +876,60 @@ public class MobilePaint : MonoBehaviour {
         q.Enqueue(x);
         s.Enqueue(y);
 
-        int x2;
-        int y3;
+        int px;
+        int py;
         int pixelToCheck = 0;
 
         while (q.Count > 0)
         {
             // pop
-            x2 = q.Dequeue();
-            y3 = s.Dequeue();            
+            px = q.Dequeue();
+            py = s.Dequeue();            
 
             //NORTH
-            if (y3 - 1 > -1)
+            if (py - 1 > -1)
             { // if not crossing topedge
-                pixelToCheck = (texWidth * (y3 - 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py - 1) + px) * 4;
                 if (pixels[pixelToCheck] == targetColorR && pixels[pixelToCheck + 1] == targetColorG && pixels[pixelToCheck + 2] == targetColorB && pixels[pixelToCheck + 3] == targetColorA)
                 {
-                    q.Enqueue(x2);
-                    s.Enqueue(y3 - 1);
+                    q.Enqueue(px);
+                    s.Enqueue(py - 1);
                     DrawPoint(pixelToCheck);
                 }
             }
 
             //EAST
-            if (x2 + 1 < texWidth)
+            if (px + 1 < texWidth)
             { // if not crossing rightedge
-                pixelToCheck = (texWidth * (y3) + (x2 + 1)) * 4;
+                pixelToCheck = (texWidth * (py) + (px + 1)) * 4;
                 if (pixels[pixelToCheck] == targetColorR && pixels[pixelToCheck + 1] == targetColorG && pixels[pixelToCheck + 2] == targetColorB && pixels[pixelToCheck + 3] == targetColorA)
                 {
-                    q.Enqueue(x2 + 1);
-                    s.Enqueue(y3);
+                    q.Enqueue(px + 1);
+                    s.Enqueue(py);
                     DrawPoint(pixelToCheck);
                 }
             }
 
             //WEST
-            if (x2 - 1 > -1)
+            if (px - 1 > -1)
             { // if not crossing leftedge
-                pixelToCheck = (texWidth * (y3) + x2 - 1) * 4;
+                pixelToCheck = (texWidth * (py) + px - 1) * 4;
                 if (pixels[pixelToCheck] == targetColorR && pixels[pixelToCheck + 1] == targetColorG && pixels[pixelToCheck + 2] == targetColorB && pixels[pixelToCheck + 3] == targetColorA)
                 {
-                    q.Enqueue(x2 - 1);
-                    s.Enqueue(y3);
+                    q.Enqueue(px - 1);
+                    s.Enqueue(py);
                     DrawPoint(pixelToCheck);
                 }
             }
 
             //SOUTH
-            if (y3 + 1 < texHeight)
+            if (py + 1 < texHeight)
             { // if not crossing bottomedge
-                pixelToCheck = (texWidth * (y3 + 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py + 1) + px) * 4;
                 if (pixels[pixelToCheck] == targetColorR && pixels[pixelToCheck + 1] == targetColorG && pixels[pixelToCheck + 2] == targetColorB && pixels[pixelToCheck + 3] == targetColorA)
                 {
-                    q.Enqueue(x2);
-                    s.Enqueue(y3 + 1);
+                    q.Enqueue(px);
+                    s.Enqueue(py + 1);
                     DrawPoint(pixelToCheck);
                 }
             }
@@ -964,8 +964,8 @@ public class MobilePaint : MonoBehaviour {
         q.Enqueue(x);
         s.Enqueue(y);
 
-        int x2;
-        int y3;
+        int px;
+        int py;
         int pixelToCheck = 0;
 
         // allocate to store pixel information for which pixesl are alredy processed
@@ -974,20 +974,20 @@ public class MobilePaint : MonoBehaviour {
         while (q.Count > 0)
         {
             // pop
-            x2 = q.Dequeue();
-            y3 = s.Dequeue();
+            px = q.Dequeue();
+            py = s.Dequeue();
 
             //NORTH
-            if (y3 - 1 > -1)
+            if (py - 1 > -1)
             { // if not crossing topedge
-                pixelToCheck = (texWidth * (y3 - 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py - 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(maskPixels[pixelToCheck], targetColorR) && CompareThreshold(maskPixels[pixelToCheck + 1], targetColorG) && CompareThreshold(maskPixels[pixelToCheck + 2], targetColorB) &&
                         CompareThreshold(maskPixels[pixelToCheck + 3], targetColorA))
                     {
-                        q.Enqueue(x2);
-                        s.Enqueue(y3 - 1);
+                        q.Enqueue(px);
+                        s.Enqueue(py - 1);
                         DrawPoint(pixelToCheck);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
@@ -995,16 +995,16 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //EAST
-            if (x2 + 1 < texWidth)
+            if (px + 1 < texWidth)
             { // if not crossing rightedge
-                pixelToCheck = (texWidth * (y3) + (x2 + 1)) * 4;
+                pixelToCheck = (texWidth * (py) + (px + 1)) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(maskPixels[pixelToCheck], targetColorR) && CompareThreshold(maskPixels[pixelToCheck + 1], targetColorG) && CompareThreshold(maskPixels[pixelToCheck + 2], targetColorB) &&
                         CompareThreshold(maskPixels[pixelToCheck + 3], targetColorA))
                     {
-                        q.Enqueue(x2 + 1);
-                        s.Enqueue(y3);
+                        q.Enqueue(px + 1);
+                        s.Enqueue(py);
                         DrawPoint(pixelToCheck);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
@@ -1012,16 +1012,16 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //WEST
-            if (x2 - 1 > -1)
+            if (px - 1 > -1)
             { // if not crossing leftedge
-                pixelToCheck = (texWidth * (y3) + x2 - 1) * 4;
+                pixelToCheck = (texWidth * (py) + px - 1) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(maskPixels[pixelToCheck], targetColorR) && CompareThreshold(maskPixels[pixelToCheck + 1], targetColorG) && CompareThreshold(maskPixels[pixelToCheck + 2], targetColorB) &&
                         CompareThreshold(maskPixels[pixelToCheck + 3], targetColorA))
                     {
-                        q.Enqueue(x2 - 1);
-                        s.Enqueue(y3);
+                        q.Enqueue(px - 1);
+                        s.Enqueue(py);
                         DrawPoint(pixelToCheck);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
@@ -1029,16 +1029,16 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //SOUTH
-            if (y3 + 1 < texHeight)
+            if (py + 1 < texHeight)
             { // if not crossing bottomedge
-                pixelToCheck = (texWidth * (y3 + 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py + 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(maskPixels[pixelToCheck], targetColorR) && CompareThreshold(maskPixels[pixelToCheck + 1], targetColorG) && CompareThreshold(maskPixels[pixelToCheck + 2], targetColorB) &&
                         CompareThreshold(maskPixels[pixelToCheck + 3], targetColorA))
                     {
-                        q.Enqueue(x2);
-                        s.Enqueue(y3 + 1);
+                        q.Enqueue(px);
+                        s.Enqueue(py + 1);
                         DrawPoint(pixelToCheck);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
@@ -1075,8 +1075,8 @@ public class MobilePaint : MonoBehaviour {
         q.Enqueue(x);
         s.Enqueue(y);
 
-        int x2;
-        int y3;
+        int px;
+        int py;
         int pixelToCheck = 0;
 
         // allocate to store pixel information for which pixesl are alredy processed
@@ -1085,60 +1085,60 @@ public class MobilePaint : MonoBehaviour {
         while (q.Count > 0)
         {
             // pop
-            x2 = q.Dequeue();
-            y3 = s.Dequeue();
+            px = q.Dequeue();
+            py = s.Dequeue();
 
             //NORTH
-            if (y3 - 1 > -1)
+            if (py - 1 > -1)
             { // if not crossing topedge
-                pixelToCheck = (texWidth * (y3 - 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py - 1) + px) * 4;
                 if ((lockMaskPixels[pixelToCheck] == 0) && CompareThreshold(pixels[pixelToCheck], targetColorR) 
                     && CompareThreshold(pixels[pixelToCheck + 1], targetColorG) && CompareThreshold(pixels[pixelToCheck + 2], targetColorB) && CompareThreshold(pixels[pixelToCheck + 3], targetColorA))
                 {
-                    q.Enqueue(x2);
-                    s.Enqueue(y3 - 1);
+                    q.Enqueue(px);
+                    s.Enqueue(py - 1);
                     DrawPoint(pixelToCheck);
                     lockMaskPixels[pixelToCheck] = 1;
                 }
             }
 
             //EAST
-            if (x2 + 1 < texWidth)
+            if (px + 1 < texWidth)
             { // if not crossing rightedge
-                pixelToCheck = (texWidth * (y3) + (x2 + 1)) * 4;
+                pixelToCheck = (texWidth * (py) + (px + 1)) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0 && CompareThreshold(pixels[pixelToCheck], targetColorR) && CompareThreshold(pixels[pixelToCheck + 1], targetColorG) && CompareThreshold(pixels[pixelToCheck + 2], targetColorB)
                     && CompareThreshold(pixels[pixelToCheck + 3], targetColorA))
                 {
-                    q.Enqueue(x2 + 1);
-                    s.Enqueue(y3);
+                    q.Enqueue(px + 1);
+                    s.Enqueue(py);
                     DrawPoint(pixelToCheck);
                     lockMaskPixels[pixelToCheck] = 1;
                 }
             }
 
             //WEST
-            if (x2 - 1 > -1)
+            if (px - 1 > -1)
             { // if not crossing leftedge
-                pixelToCheck = (texWidth * (y3) + x2 - 1) * 4;
+                pixelToCheck = (texWidth * (py) + px - 1) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0 && CompareThreshold(pixels[pixelToCheck], targetColorR) && CompareThreshold(pixels[pixelToCheck + 1], targetColorG) && CompareThreshold(pixels[pixelToCheck + 2], targetColorB)
                     && CompareThreshold(pixels[pixelToCheck + 3], targetColorA))
                 {
-                    q.Enqueue(x2 - 1);
-                    s.Enqueue(y3);
+                    q.Enqueue(px - 1);
+                    s.Enqueue(py);
                     DrawPoint(pixelToCheck);
                     lockMaskPixels[pixelToCheck] = 1;
                 }
             }
 
             //SOUTH
-            if (y3 + 1 < texHeight)
+            if (py + 1 < texHeight)
             { // if not crossing bottomedge
-                pixelToCheck = (texWidth * (y3 + 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py + 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0 && CompareThreshold(pixels[pixelToCheck], targetColorR) && CompareThreshold(pixels[pixelToCheck + 1], targetColorG) && CompareThreshold(pixels[pixelToCheck + 2], targetColorB)
                     && CompareThreshold(pixels[pixelToCheck + 3], targetColorA))
                 {
-                    q.Enqueue(x2);
-                    s.Enqueue(y3 + 1);
+                    q.Enqueue(px);
+                    s.Enqueue(py + 1);
                     DrawPoint(pixelToCheck);
                     lockMaskPixels[pixelToCheck] = 1;
                 }
@@ -1168,8 +1168,8 @@ public class MobilePaint : MonoBehaviour {
         q.Enqueue(x);
         s.Enqueue(y);
 
-        int x2;
-        int y3;
+        int px;
+        int py;
         int pixelToCheck = 0;
 
         // allocate to store pixel information for which pixesl are alredy processed
@@ -1178,13 +1178,13 @@ public class MobilePaint : MonoBehaviour {
         while (q.Count > 0)
         {
             // pop
-            x2 = q.Dequeue();
-            y3 = s.Dequeue();
+            px = q.Dequeue();
+            py = s.Dequeue();
 
             //NORTH
-            if (y3 - 1 > -1)
+            if (py - 1 > -1)
             { // if not crossing topedge
-                pixelToCheck = (texWidth * (y3 - 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py - 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (pixels[pixelToCheck] == targetColorR || pixels[pixelToCheck] == paintColor.r)
@@ -1195,8 +1195,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (pixels[pixelToCheck + 3] == targetColorA || pixels[pixelToCheck + 3] == paintColor.a)
                                 {
-                                    q.Enqueue(x2);
-                                    s.Enqueue(y3 - 1);
+                                    q.Enqueue(px);
+                                    s.Enqueue(py - 1);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1206,9 +1206,9 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //EAST
-            if (x2 + 1 < texWidth)
+            if (px + 1 < texWidth)
             { // if not crossing rightedge
-                pixelToCheck = (texWidth * (y3) + (x2 + 1)) * 4;
+                pixelToCheck = (texWidth * (py) + (px + 1)) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (pixels[pixelToCheck] == targetColorR || pixels[pixelToCheck] == paintColor.r)
@@ -1219,8 +1219,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (pixels[pixelToCheck + 3] == targetColorA || pixels[pixelToCheck + 3] == paintColor.a)
                                 {
-                                    q.Enqueue(x2 + 1);
-                                    s.Enqueue(y3);
+                                    q.Enqueue(px + 1);
+                                    s.Enqueue(py);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1230,9 +1230,9 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //WEST
-            if (x2 - 1 > -1)
+            if (px - 1 > -1)
             { // if not crossing leftedge
-                pixelToCheck = (texWidth * (y3) + x2 - 1) * 4;
+                pixelToCheck = (texWidth * (py) + px - 1) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (pixels[pixelToCheck] == targetColorR || pixels[pixelToCheck] == paintColor.r)
@@ -1243,8 +1243,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (pixels[pixelToCheck + 3] == targetColorA || pixels[pixelToCheck + 3] == paintColor.a)
                                 {
-                                    q.Enqueue(x2 - 1);
-                                    s.Enqueue(y3);
+                                    q.Enqueue(px - 1);
+                                    s.Enqueue(py);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1254,9 +1254,9 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //SOUTH
-            if (y3 + 1 < texHeight)
+            if (py + 1 < texHeight)
             { // if not crossing bottomedge
-                pixelToCheck = (texWidth * (y3 + 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py + 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (pixels[pixelToCheck] == targetColorR || pixels[pixelToCheck] == paintColor.r)
@@ -1267,8 +1267,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (pixels[pixelToCheck + 3] == targetColorA || pixels[pixelToCheck + 3] == paintColor.a)
                                 {
-                                    q.Enqueue(x2);
-                                    s.Enqueue(y3 + 1);
+                                    q.Enqueue(px);
+                                    s.Enqueue(py + 1);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1301,8 +1301,8 @@ public class MobilePaint : MonoBehaviour {
         q.Enqueue(x);
         s.Enqueue(y);
 
-        int x2;
-        int y3;
+        int px;
+        int py;
         int pixelToCheck = 0;
 
         // allocate to store pixel information for which pixesl are alredy processed
@@ -1311,13 +1311,13 @@ public class MobilePaint : MonoBehaviour {
         while (q.Count > 0)
         {
             // pop
-            x2 = q.Dequeue();
-            y3 = s.Dequeue();
+            px = q.Dequeue();
+            py = s.Dequeue();
 
             //NORTH
-            if (y3 - 1 > -1)
+            if (py - 1 > -1)
             { // if not crossing topedge
-                pixelToCheck = (texWidth * (y3 - 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py - 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (maskPixels[pixelToCheck] == targetColorR || maskPixels[pixelToCheck] == paintColor.r)
@@ -1328,8 +1328,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (maskPixels[pixelToCheck + 3] == targetColorA || maskPixels[pixelToCheck + 3] == paintColor.a)
                                 {
-                                    q.Enqueue(x2);
-                                    s.Enqueue(y3 - 1);
+                                    q.Enqueue(px);
+                                    s.Enqueue(py - 1);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1339,9 +1339,9 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //EAST
-            if (x2 + 1 < texWidth)
+            if (px + 1 < texWidth)
             { // if not crossing rightedge
-                pixelToCheck = (texWidth * (y3) + (x2 + 1)) * 4;
+                pixelToCheck = (texWidth * (py) + (px + 1)) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (maskPixels[pixelToCheck] == targetColorR || maskPixels[pixelToCheck] == paintColor.r)
@@ -1352,8 +1352,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (maskPixels[pixelToCheck + 3] == targetColorA || maskPixels[pixelToCheck + 3] == paintColor.a)
                                 {
-                                    q.Enqueue(x2 + 1);
-                                    s.Enqueue(y3);
+                                    q.Enqueue(px + 1);
+                                    s.Enqueue(py);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1363,9 +1363,9 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //WEST
-            if (x2 - 1 > -1)
+            if (px - 1 > -1)
             { // if not crossing leftedge
-                pixelToCheck = (texWidth * (y3) + x2 - 1) * 4;
+                pixelToCheck = (texWidth * (py) + px - 1) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (maskPixels[pixelToCheck] == targetColorR || maskPixels[pixelToCheck] == paintColor.r)
@@ -1376,8 +1376,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (maskPixels[pixelToCheck + 3] == targetColorA || maskPixels[pixelToCheck + 3] == paintColor.a)
                                 {
-                                    q.Enqueue(x2 - 1);
-                                    s.Enqueue(y3);
+                                    q.Enqueue(px - 1);
+                                    s.Enqueue(py);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1387,9 +1387,9 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //SOUTH
-            if (y3 + 1 < texHeight)
+            if (py + 1 < texHeight)
             { // if not crossing bottomedge
-                pixelToCheck = (texWidth * (y3 + 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py + 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (maskPixels[pixelToCheck] == targetColorR || maskPixels[pixelToCheck] == paintColor.r)
@@ -1400,8 +1400,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (maskPixels[pixelToCheck + 3] == targetColorA || maskPixels[pixelToCheck + 3] == paintColor.a)
                                 {
-                                    q.Enqueue(x2);
-                                    s.Enqueue(y3 + 1);
+                                    q.Enqueue(px);
+                                    s.Enqueue(py + 1);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1453,8 +1453,8 @@ public class MobilePaint : MonoBehaviour {
         q.Enqueue(x);
         s.Enqueue(y);
 
-        int x2;
-        int y3;
+        int px;
+        int py;
         int pixelToCheck = 0;
 
         // allocate to store pixel information for which pixesl are alredy processed
@@ -1463,68 +1463,68 @@ public class MobilePaint : MonoBehaviour {
         while (q.Count > 0)
         {
             // pop
-            x2 = q.Dequeue();
-            y3 = s.Dequeue();
+            px = q.Dequeue();
+            py = s.Dequeue();
 
             //NORTH
-            if (y3 - 1 > -1)
+            if (py - 1 > -1)
             { // if not crossing topedge
-                pixelToCheck = (texWidth * (y3 - 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py - 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(maskPixels[pixelToCheck], targetColorR) && CompareThreshold(maskPixels[pixelToCheck + 1], targetColorG) && CompareThreshold(maskPixels[pixelToCheck + 2], targetColorB)
                         && CompareThreshold(maskPixels[pixelToCheck + 3], targetColorA))
                     {
-                        q.Enqueue(x2);
-                        s.Enqueue(y3 - 1);
+                        q.Enqueue(px);
+                        s.Enqueue(py - 1);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
                 }
             }
 
             //EAST
-            if (x2 + 1 < texWidth)
+            if (px + 1 < texWidth)
             { // if not crossing rightedge
-                pixelToCheck = (texWidth * (y3) + (x2 + 1)) * 4;
+                pixelToCheck = (texWidth * (py) + (px + 1)) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(maskPixels[pixelToCheck], targetColorR) && CompareThreshold(maskPixels[pixelToCheck + 1], targetColorG) && CompareThreshold(maskPixels[pixelToCheck + 2], targetColorB)
                         && CompareThreshold(maskPixels[pixelToCheck + 3], targetColorA))
                     {
-                        q.Enqueue(x2 + 1);
-                        s.Enqueue(y3);
+                        q.Enqueue(px + 1);
+                        s.Enqueue(py);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
                 }
             }
 
             //WEST
-            if (x2 - 1 > -1)
+            if (px - 1 > -1)
             { // if not crossing leftedge
-                pixelToCheck = (texWidth * (y3) + x2 - 1) * 4;
+                pixelToCheck = (texWidth * (py) + px - 1) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(maskPixels[pixelToCheck], targetColorR) && CompareThreshold(maskPixels[pixelToCheck + 1], targetColorG) && CompareThreshold(maskPixels[pixelToCheck + 2], targetColorB)
                         && CompareThreshold(maskPixels[pixelToCheck + 3], targetColorA))
                     {
-                        q.Enqueue(x2 - 1);
-                        s.Enqueue(y3);
+                        q.Enqueue(px - 1);
+                        s.Enqueue(py);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
                 }
             }
 
             //SOUTH
-            if (y3 + 1 < texHeight)
+            if (py + 1 < texHeight)
             { // if not crossing bottomedge
-                pixelToCheck = (texWidth * (y3 + 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py + 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(maskPixels[pixelToCheck], targetColorR) && CompareThreshold(maskPixels[pixelToCheck + 1], targetColorG) && CompareThreshold(maskPixels[pixelToCheck + 2], targetColorB)
                         && CompareThreshold(maskPixels[pixelToCheck + 3], targetColorA))
                     {
-                        q.Enqueue(x2);
-                        s.Enqueue(y3 + 1);
+                        q.Enqueue(px);
+                        s.Enqueue(py + 1);
                         lockMaskPixels[pixelToCheck] = 1;
                     }
                 }
@@ -1554,8 +1554,8 @@ public class MobilePaint : MonoBehaviour {
         q.Enqueue(x);
         s.Enqueue(y);
 
-        int x2;
-        int y3;
+        int px;
+        int py;
         int pixelToCheck = 0;
 
         // allocate to store pixel information for which pixesl are alredy processed
@@ -1564,13 +1564,13 @@ public class MobilePaint : MonoBehaviour {
         while (q.Count > 0)
         {
             // pop
-            x2 = q.Dequeue();
-            y3 = s.Dequeue();
+            px = q.Dequeue();
+            py = s.Dequeue();
 
             //NORTH
-            if (y3 - 1 > -1)
+            if (py - 1 > -1)
             { // if not crossing topedge
-                pixelToCheck = (texWidth * (y3 - 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py - 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(pixels[pixelToCheck], targetColorR) || CompareThreshold(pixels[pixelToCheck], paintColor.r))
@@ -1581,8 +1581,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (CompareThreshold(pixels[pixelToCheck + 3], targetColorA) || CompareThreshold(pixels[pixelToCheck + 3], paintColor.a))
                                 {
-                                    q.Enqueue(x2);
-                                    s.Enqueue(y3 - 1);
+                                    q.Enqueue(px);
+                                    s.Enqueue(py - 1);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1592,9 +1592,9 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //EAST
-            if (x2 + 1 < texWidth)
+            if (px + 1 < texWidth)
             { // if not crossing rightedge
-                pixelToCheck = (texWidth * (y3) + (x2 + 1)) * 4;
+                pixelToCheck = (texWidth * (py) + (px + 1)) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(pixels[pixelToCheck], targetColorR) || CompareThreshold(pixels[pixelToCheck], paintColor.r))
@@ -1605,8 +1605,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (CompareThreshold(pixels[pixelToCheck + 3], targetColorA) || CompareThreshold(pixels[pixelToCheck + 3], paintColor.a))
                                 {
-                                    q.Enqueue(x2 + 1);
-                                    s.Enqueue(y3);
+                                    q.Enqueue(px + 1);
+                                    s.Enqueue(py);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1616,9 +1616,9 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //WEST
-            if (x2 - 1 > -1)
+            if (px - 1 > -1)
             { // if not crossing leftedge
-                pixelToCheck = (texWidth * (y3) + x2 - 1) * 4;
+                pixelToCheck = (texWidth * (py) + px - 1) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(pixels[pixelToCheck], targetColorR) || CompareThreshold(pixels[pixelToCheck], paintColor.r))
@@ -1629,8 +1629,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (CompareThreshold(pixels[pixelToCheck + 3], targetColorA) || CompareThreshold(pixels[pixelToCheck + 3], paintColor.a))
                                 {
-                                    q.Enqueue(x2 - 1);
-                                    s.Enqueue(y3);
+                                    q.Enqueue(px - 1);
+                                    s.Enqueue(py);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
@@ -1640,9 +1640,9 @@ public class MobilePaint : MonoBehaviour {
             }
 
             //SOUTH
-            if (y3 + 1 < texHeight)
+            if (py + 1 < texHeight)
             { // if not crossing bottomedge
-                pixelToCheck = (texWidth * (y3 + 1) + x2) * 4;
+                pixelToCheck = (texWidth * (py + 1) + px) * 4;
                 if (lockMaskPixels[pixelToCheck] == 0)
                 {
                     if (CompareThreshold(pixels[pixelToCheck], targetColorR) || CompareThreshold(pixels[pixelToCheck], paintColor.r))
@@ -1653,8 +1653,8 @@ public class MobilePaint : MonoBehaviour {
                             {
                                 if (CompareThreshold(pixels[pixelToCheck + 3], targetColorA) || CompareThreshold(pixels[pixelToCheck + 3], paintColor.a))
                                 {
-                                    q.Enqueue(x2);
-                                    s.Enqueue(y3 + 1);
+                                    q.Enqueue(px);
+                                    s.Enqueue(py + 1);
                                     lockMaskPixels[pixelToCheck] = 1;
                                 }
                             }
