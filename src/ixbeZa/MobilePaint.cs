@@ -119,7 +119,7 @@ public class MobilePaint : MonoBehaviour {
     {
         if (enableMouse && enableTouch) Debug.LogWarning("You have enabled both Mouse & Touch, that can cause problems. Also UI hiding won't work..");
 
-        float scaleAdjust = 0.0020833334f;
+        float scaleAdjust = 1f / BASE_HEIGHT;
         float heightAdjustmentRatio = Screen.height * scaleAdjust * this.scaleAdjust;
 
         canvasSizeAdjust *= heightAdjustmentRatio;
@@ -2278,8 +2278,8 @@ public class MobilePaint : MonoBehaviour {
                 break;
         }
 
-        int width = (int)Mathf.RoundToInt(customBrushes[selectedBrush].width * factor);
-        int height = (int)Mathf.RoundToInt(customBrushes[selectedBrush].height * factor);
+        int width = Mathf.RoundToInt(customBrushes[selectedBrush].width * factor);
+        int height = Mathf.RoundToInt(customBrushes[selectedBrush].height * factor);
 
         Texture2D resizedBrush = Texture2D.Instantiate(customBrushes[selectedBrush]);
         TextureScale.Bilinear(resizedBrush, width, height);
@@ -2318,8 +2318,8 @@ public class MobilePaint : MonoBehaviour {
 
         ClearImage();
 
-        int width = (int)Mathf.RoundToInt(customBrushes[selectedBrush].width * scale);
-        int height = (int)Mathf.RoundToInt(customBrushes[selectedBrush].height * scale);
+        int width = Mathf.RoundToInt(customBrushes[selectedBrush].width * scale);
+        int height = Mathf.RoundToInt(customBrushes[selectedBrush].height * scale);
 
         Texture2D resizedBrush = Texture2D.Instantiate(customBrushes[selectedBrush]);
         TextureScale.Bilinear(resizedBrush, width, height);
@@ -2366,8 +2366,8 @@ public class MobilePaint : MonoBehaviour {
                 if (customBrushBytes[b + 3] > 0)
                 {
                     int x = px - customBrushWidthHalf + j;
-                    int y = py - Mathf.RoundToInt((float)(customBrushHeight / 2)) + i;
-                    float rot = 0.017453292f * rotation;
+                    int y = py - Mathf.RoundToInt(customBrushHeight / 2) + i;
+                    float rot = Mathf.Deg2Rad * rotation;
                     float tx = Mathf.Cos(rot) * (x - px) - Mathf.Sin(rot) * (y - py) + px;
                     float ty = Mathf.Sin(rot) * (x - px) + Mathf.Cos(rot) * (y - py) + py;
 
@@ -2390,8 +2390,8 @@ public class MobilePaint : MonoBehaviour {
 
                         if (doInterpolation)
                         {
-                            float r4 = Mathf.Round(tx);
-                            float r3 = Mathf.Round(ty);
+                            float roundedX = Mathf.Round(tx);
+                            float roundedY = Mathf.Round(ty);
 
                             int pixelN = (texWidth * (yR - 1) + xR) * 4;
                             int pixelS = (texWidth * (yR + 1) + xR) * 4;
@@ -2402,28 +2402,28 @@ public class MobilePaint : MonoBehaviour {
                             int pixelNE = (texWidth * (yR - 1) + xR + 1) * 4;
                             int pixelSW = (texWidth * (yR + 1) + xR - 1) * 4;
 
-                            if (r3 <= ty + 0.5f) // lower than center
+                            if (roundedY <= ty + 0.5f) // lower than center
                             {
                                 pixels[pixelN + 0] = customBrushBytes[b + 0];
                                 pixels[pixelN + 1] = customBrushBytes[b + 1];
                                 pixels[pixelN + 2] = customBrushBytes[b + 2];
                                 pixels[pixelN + 3] = customBrushBytes[b + 3];
                             }
-                            if (r3 > ty + 0.5f) // higher than center
+                            if (roundedY > ty + 0.5f) // higher than center
                             {
                                 pixels[pixelS + 0] = customBrushBytes[b + 0];
                                 pixels[pixelS + 1] = customBrushBytes[b + 1];
                                 pixels[pixelS + 2] = customBrushBytes[b + 2];
                                 pixels[pixelS + 3] = customBrushBytes[b + 3];
                             }
-                            if (r4 > tx + 0.5f) // left from center
+                            if (roundedX > tx + 0.5f) // left from center
                             {
                                 pixels[pixelE + 0] = customBrushBytes[b + 0];
                                 pixels[pixelE + 1] = customBrushBytes[b + 1];
                                 pixels[pixelE + 2] = customBrushBytes[b + 2];
                                 pixels[pixelE + 3] = customBrushBytes[b + 3];
                             }
-                            if (r4 <= tx + 0.5f) // right from center
+                            if (roundedX <= tx + 0.5f) // right from center
                             {
                                 pixels[pixelW + 0] = customBrushBytes[b + 0];
                                 pixels[pixelW + 1] = customBrushBytes[b + 1];
@@ -2431,28 +2431,28 @@ public class MobilePaint : MonoBehaviour {
                                 pixels[pixelW + 3] = customBrushBytes[b + 3];
                             }
 
-                            if (r4 <= tx + 0.5f && r3 <= ty + 0.5f) // NORTHWEST
+                            if (roundedX <= tx + 0.5f && roundedY <= ty + 0.5f) // NORTHWEST
                             {
                                 pixels[pixelNW + 0] = customBrushBytes[b + 0];
                                 pixels[pixelNW + 1] = customBrushBytes[b + 1];
                                 pixels[pixelNW + 2] = customBrushBytes[b + 2];
                                 pixels[pixelNW + 3] = customBrushBytes[b + 3];
                             }
-                            if (r4 <= tx + 0.5f && r3 > ty + 0.5f) // SOUTHWEST
+                            if (roundedX <= tx + 0.5f && roundedY > ty + 0.5f) // SOUTHWEST
                             {
                                 pixels[pixelSW + 0] = customBrushBytes[b + 0];
                                 pixels[pixelSW + 1] = customBrushBytes[b + 1];
                                 pixels[pixelSW + 2] = customBrushBytes[b + 2];
                                 pixels[pixelSW + 3] = customBrushBytes[b + 3];
                             }
-                            if (r4 > tx + 0.5f && r3 <= ty + 0.5f) // NORTHEAST
+                            if (roundedX > tx + 0.5f && roundedY <= ty + 0.5f) // NORTHEAST
                             {
                                 pixels[pixelNE + 0] = customBrushBytes[b + 0];
                                 pixels[pixelNE + 1] = customBrushBytes[b + 1];
                                 pixels[pixelNE + 2] = customBrushBytes[b + 2];
                                 pixels[pixelNE + 3] = customBrushBytes[b + 3];
                             }
-                            if (r4 > tx + 0.5f && r3 > ty + 0.5f) // SOUTHEAST
+                            if (roundedX > tx + 0.5f && roundedY > ty + 0.5f) // SOUTHEAST
                             {
                                 pixels[pixelSE + 0] = customBrushBytes[b + 0];
                                 pixels[pixelSE + 1] = customBrushBytes[b + 1];
